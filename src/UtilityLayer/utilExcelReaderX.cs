@@ -1,0 +1,238 @@
+using System;
+using System.Data;
+using System.IO;
+using NPOI.XSSF.UserModel;
+using NPOI.SS.UserModel;
+namespace JalmeRel.UtilityLayer
+{
+    /// <summary>
+    /// Reads .xlsx workbooks through NPOI. The file stream opened in the constructor stays open for
+    /// the life of this object.
+    /// </summary>
+    public class utilExcelReaderX : IDisposable
+    {
+        public static utilExcelReaderX Open(string FileNameFull)
+        {
+            return new utilExcelReaderX(FileNameFull);
+        }
+        XSSFWorkbook workbook = null;
+        internal utilExcelReaderX(string FileNameFull)
+        {
+            // FileMode.Open throws if the file does not exist.
+            workbook = new XSSFWorkbook(new FileStream(FileNameFull, FileMode.Open));
+        }
+        #region 屬性
+        /// <summary>
+        /// Excel 檔中的Sheet數量
+        /// </summary>
+        public int SheetCount
+        {
+            get { return workbook.NumberOfSheets; }
+        }
+        /// <summary>
+        /// 所有的SheetNames
+        /// </summary>
+        public string[] SheetNames
+        {
+            get
+            {
+                string[] ss = new string[SheetCount];
+                for (int i = 0; i < SheetCount; i++)
+                    ss[i] = workbook.GetSheetName(i);
+                return ss;
+            }
+        }
+        #endregion
+        #region 讀取資料
+        /// <summary>
+        /// 將整頁的Excel讀取為DataTable
+        /// </summary>
+        /// <param name="SheetIndex"></param>
+        /// <param name="IsHaveHDR"></param>
+        /// <returns></returns>
+        public DataTable ReadExcelAsTable(int SheetIndex, bool IsHaveHDR)
+        {
+            ISheet sheet = workbook.GetSheetAt(SheetIndex);
+            return SheetToDataTable(sheet, IsHaveHDR);
+        }
+        /// <summary>
+        /// 將整頁的Excel讀取為DataTable
+        /// </summary>
+        /// <param name="SheetName"></param>
+        /// <param name="IsHaveHDR"></param>
+        /// <returns></returns>
+        public DataTable ReadExcelAsTable(string SheetName, bool IsHaveHDR)
+        {
+            ISheet sheet = workbook.GetSheet(SheetName);
+            return SheetToDataTable(sheet, IsHaveHDR);
+        }
+        /// <summary>
+        /// Row 0 always supplies the column names. IsHaveHDR is not used, so the first row is never
+        /// read as data.
+        /// </summary>
+        private DataTable SheetToDataTable(ISheet sheet, bool IsHaveHDR)
+        {
+            DataTable dt = new DataTable();
+            IRow headerRow = sheet.GetRow(0);
+            // LastCellNum is one past the last cell, so it works as an exclusive bound here. It
+            // also sets the width for every data row.
+            int cellCount = headerRow.LastCellNum;
+            for (int j = headerRow.FirstCellNum; j < cellCount; j++)
+                dt.Columns.Add(new DataColumn(headerRow.GetCell(j).StringCellValue));
+
+           // Empty rows are skipped, so the DataTable can have fewer rows than the sheet.
+           for (int i = (sheet.FirstRowNum + 1); i <= sheet.LastRowNum; i++)
+            {
+                IRow row = sheet.GetRow(i);
+                if (row == null) continue;
+                DataRow dr = dt.NewRow();
+                for (int j = row.FirstCellNum; j < cellCount; j++)
+                    if (row.GetCell(j) != null)
+                    {
+                        ICell cell = row.GetCell(j);
+                        // dr[j] uses the cell position as the column position. This only matches
+                        // when the header starts at column 0.
+                        dr[j] = GetCellValue(cell);
+                    }
+                dt.Rows.Add(dr);
+            }
+            return dt;
+        }
+        /// <summary>
+        /// 取得指定 Sheet 的資料列數。
+        /// </summary>
+        /// <param name="SheetIndex"></param>
+        /// <returns></returns>
+        public int GetRowCount(int SheetIndex)
+        {
+            ISheet sheet = workbook.GetSheetAt(SheetIndex);
+            return GetRowCount(sheet);
+        }
+        /// <summary>
+        /// 取得指定 Sheet 的資料列數。
+        /// </summary>
+        /// <param name="SheetName"></param>
+        /// <returns></returns>
+        public int GetRowCount(string SheetName)
+        {
+            ISheet sheet = workbook.GetSheet(SheetName);
+            return GetRowCount(sheet);
+        }
+        private int GetRowCount(ISheet sheet)
+        {
+            // LastRowNum is zero-based, so this count includes row 0 and any empty rows in
+            // between.
+            return sheet.LastRowNum + 1;
+        }
+        /// <summary>
+        /// 從指定 Row index 讀一列資料
+        /// </summary>
+        /// <param name="SheetIndex"></param>
+        /// <param name="rownum"></param>
+        /// <returns></returns>
+        public string[] GetRowStrings(int SheetIndex, int rownum)
+        {
+            ISheet sheet = workbook.GetSheetAt(SheetIndex);
+            return GetRowStrings(sheet, rownum);
+        }
+        /// <summary>
+        /// 從指定 Row index 讀一列資料
+        /// </summary>
+        /// <param name="SheetName"></param>
+        /// <param name="rownum"></param>
+        /// <returns></returns>
+        public string[] GetRowStrings(string SheetName, int rownum)
+        {
+            ISheet sheet = workbook.GetSheet(SheetName);
+            return GetRowStrings(sheet, rownum);
+        }
+        private string[] GetRowStrings(ISheet sheet, int rownum)
+        {
+            IRow row = sheet.GetRow(rownum);
+            // Row.Cells holds only the cells that exist, so a blank cell in between moves later
+            // values into earlier slots. A non-text cell throws.
+            string[] SS = new string[row.Cells.Count];
+            for(int i = 0; i < row.Cells.Count; i++)
+                SS[i] = row.Cells[i].StringCellValue;
+            return SS;
+        }
+        /// <summary>
+        /// 讀取 Cell 中之資料，統一為 String 型態。
+        /// </summary>
+        /// <param name="SheetIndex"></param>
+        /// <param name="rownum"></param>
+        /// <param name="cellnum"></param>
+        /// <returns></returns>
+        public string GetCellString(int SheetIndex, int rownum, int cellnum)
+        {
+            ISheet sheet = workbook.GetSheetAt(SheetIndex);
+            return GetCellString(sheet, rownum, cellnum);
+        }
+        /// <summary>
+        /// 讀取 Cell 中之資料，統一為 String 型態。
+        /// </summary>
+        /// <param name="SheetName"></param>
+        /// <param name="rownum"></param>
+        /// <param name="cellnum"></param>
+        /// <returns></returns>
+        public string GetCellString(string SheetName, int rownum, int cellnum)
+        {
+            ISheet sheet = workbook.GetSheet(SheetName);
+            return GetCellString(sheet, rownum, cellnum);
+        }
+        private string GetCellString(ISheet sheet, int rownum, int cellnum)
+        {
+            IRow row = sheet.GetRow(rownum);
+            ICell cell = row.GetCell(cellnum);
+            // Throws when the row or cell is missing, or when the cell is not text.
+            return cell.StringCellValue;
+        }
+        /// <summary>
+        /// 讀取 Cell 中之資料，依格式：數值型、布林值、日期時間、字串型。
+        /// </summary>
+        /// <param name="cell"></param>
+        /// <returns></returns>
+        private object GetCellValue(ICell cell)
+        {
+            object Value = null;
+            try
+            {
+                if (cell.CellType != CellType.Blank)
+                {
+                    switch (cell.CellType)
+                    {
+                        case CellType.Numeric: // Number
+                            if (DateUtil.IsCellDateFormatted(cell)) 
+                            {
+                                Value = cell.DateCellValue;
+                            }
+                            else 
+                            {
+                                Value = cell.NumericCellValue;
+                            }
+                            break;
+                        case CellType.Boolean: // Boolean
+                            Value = cell.BooleanCellValue;
+                            break;
+                        case CellType.Formula:
+                            Value = cell.CellFormula;
+                            break; 
+                        default:
+                            Value = cell.StringCellValue;
+                            break;
+                    }
+                }
+            }
+            catch (Exception) { Value = ""; }
+            return Value;
+        }
+        #endregion
+        public void Dispose()
+        {
+            // Dropping the reference does not close the FileStream that was opened in the
+            // constructor.
+            workbook = null;
+            GC.Collect();
+        }
+    }
+}

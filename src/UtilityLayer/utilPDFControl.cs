@@ -114,6 +114,16 @@ namespace JalmeRel.UtilityLayer
 
             return _font;
         }
+
+        private static Image GetInstance(System.Drawing.Image image)
+        {
+            // The image goes in as PNG bytes, which keep its pixels and transparency.
+            using (MemoryStream ms = new MemoryStream())
+            {
+                image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                return Image.GetInstance(ms.ToArray());
+            }
+        }
         #endregion
 
         #region --方法區--
@@ -256,7 +266,7 @@ namespace JalmeRel.UtilityLayer
 
         public void DrawImage(float x, float y, float width, float height, System.Drawing.Image image)
         {
-            Image img = Image.GetInstance(image, iTextSharp.text.BaseColor.WHITE);
+            Image img = GetInstance(image);
             if (width > 0 && height > 0) img.ScaleAbsolute(width, height);
             img.SetAbsolutePosition(x, y);
 
@@ -265,7 +275,7 @@ namespace JalmeRel.UtilityLayer
 
         public void DrawImage(float x, float y, System.Drawing.Image image)
         {
-            Image img = Image.GetInstance(image, iTextSharp.text.BaseColor.WHITE);
+            Image img = GetInstance(image);
             // Scales to the image's pixel count as points, one pixel per point.
             img.ScaleAbsolute(image.Width, image.Height);
             img.SetAbsolutePosition(x, y);

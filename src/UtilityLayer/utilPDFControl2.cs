@@ -128,7 +128,7 @@ namespace JalmeRel.UtilityLayer
             {
                 // The System.Drawing font is mapped by name, size and style; font units are passed
                 // through unchanged.
-                XFont xFont = new XFont(font.Name, font.Size, font.Style);
+                XFont xFont = new XFont(font.Name, font.Size, (XFontStyleEx)font.Style);
 
                 using (XGraphics xg = XGraphics.FromPdfPage(CurrentPage))
                 {
@@ -207,7 +207,7 @@ namespace JalmeRel.UtilityLayer
             // Empty or null text draws nothing, so the text ?? "" below never takes effect.
             if (CurrentPage != null && text != null && text != "")
             {
-                XFont XFont = new XFont(font.Name, font.Size, font.Style);
+                XFont XFont = new XFont(font.Name, font.Size, (XFontStyleEx)font.Style);
 
                 using (XGraphics xg = XGraphics.FromPdfPage(CurrentPage))
                 {

@@ -71,21 +71,52 @@ namespace JalmeRel.DbMaintain
 
         public bool AddColumn(string TableName, string ColumnName, string ColumnType, bool IsNotNull)
         {
-            bool Result = false;
             // Names and the type are joined in unquoted. No error handling here, so failures reach
             // the caller.
             DBBase.UpDateText = string.Format("alter table {0} add {1} {2} {3}", TableName, ColumnName, ColumnType, IsNotNull ? "not null" : "null");
             DBBase.ExecuteNonQuery();
-            // The cast to TMSDataBase throws InvalidCastException when DBBase is a SQLite
-            // connection.
-            using (JalmeRel.DbSchemaReader.TMSSQLDbSchemaReader rdr = new JalmeRel.DbSchemaReader.TMSSQLDbSchemaReader((TMSDataBase)DBBase))
-            {
-                var TInfo = rdr.GetShemaInfo(TableName);
-                // TInfo is null when the table is missing, so this line would throw
-                // NullReferenceException.
-                Result = TInfo.Columns.haveColumn(ColumnName);
-            }
-            return Result;
+            // The new column is looked up in the table's schema, which every dialect returns; a
+            // missing table gives false.
+            return GetSchemaColumn(TableName, ColumnName) != null;
+        }
+
+        public bool DropTable(string TableName)
+        {
+            DBBase.UpDateText = string.Format("drop table {0}", TableName);
+            DBBase.ExecuteNonQuery();
+            return !DBBase.IsTableExist(TableName);
+        }
+
+        /// <summary>
+        /// The column's type name as CreateTable writes it, or null when the table or column is
+        /// missing.
+        /// </summary>
+        public string GetColumnType(string TableName, string ColumnName)
+        {
+            DataColumn Column = GetSchemaColumn(TableName, ColumnName);
+            return Column == null ? null : GetDbTypeString(Column.DataType);
+        }
+
+        public virtual bool AlterColumn(string TableName, string ColumnName, string NewColumnType, bool IsNotNull)
+        {
+            DBBase.UpDateText = string.Format("alter table {0} alter column {1} {2} {3}", TableName, ColumnName, NewColumnType, IsNotNull ? "not null" : "null");
+            DBBase.ExecuteNonQuery();
+            // Succeeds when the column is still there with the nullability asked for.
+            DataColumn Column = GetSchemaColumn(TableName, ColumnName);
+            return Column != null && Column.AllowDBNull != IsNotNull;
+        }
+
+        public bool DropColumn(string TableName, string ColumnName)
+        {
+            DBBase.UpDateText = string.Format("alter table {0} drop column {1}", TableName, ColumnName);
+            DBBase.ExecuteNonQuery();
+            return DBBase.IsTableExist(TableName) && GetSchemaColumn(TableName, ColumnName) == null;
+        }
+
+        protected DataColumn GetSchemaColumn(string TableName, string ColumnName)
+        {
+            DataTable Schema = GetTableSchema(TableName);
+            return Schema != null && Schema.Columns.Contains(ColumnName) ? Schema.Columns[ColumnName] : null;
         }
 
         public void Dispose()

@@ -564,11 +564,13 @@ namespace JalmeRel {
             // without a check.
             dbTransaction.Commit();
             dbTransaction.Dispose();
+            dbTransaction = null;
         }
 
         public void Rollback() {
             dbTransaction.Rollback();
             dbTransaction.Dispose();
+            dbTransaction = null;
         }
 
         #endregion

@@ -19,6 +19,8 @@ namespace JalmeRel.DataAccessLayer
             CheckDBinfo();
             GetVersion();
             GetDefaultDataVersion();
+            // The subclass creates or upgrades its tables from the versions just read.
+            CheckDbVersion((TSQLite32)DBBase);
         }
 
         protected string DataBaseVersion { get; set; } = "0";
@@ -74,17 +76,15 @@ namespace JalmeRel.DataAccessLayer
             Data.SqlBuilder.InteSqlBuilder.UpdateSqlBuilder bs = CreateUpdateSqlBuilder("DBInfo");
             // The parameter name is given without "old_", so the WHERE uses @InfoName.
             bs.AddKeyField("InfoName", "InfoName");
-            // The field is spelled "infoValue" but the parameter is set as "@InfoValue"; the two
-            // match only if the provider ignores case in parameter names.
-            bs.AddDataField("infoValue");
+            // The field's name is the parameter's, "@InfoValue", which SQLite matches by case.
+            bs.AddDataField("InfoValue");
             DBBase.UpDateText = bs.GetUpdateSqlText();
             DBBase.SetParameter("@InfoName", System.Data.DbType.String, InfoName);
             DBBase.SetParameter("@InfoValue", System.Data.DbType.String, InfoValue);
             // An update that changes no rows means the row is missing, so it falls through to an
             // insert.
-            if(DBBase.ExecuteNonQuery()>0)
-                DataBaseVersion = InfoValue;
-            else
+            bool Saved = DBBase.ExecuteNonQuery() > 0;
+            if (!Saved)
             {
                 // InfoName is added as a data field only for the insert, so the update above never
                 // changed the key.
@@ -93,9 +93,13 @@ namespace JalmeRel.DataAccessLayer
                 // Parameters are set again because new command text is assigned.
                 DBBase.SetParameter("@InfoName", System.Data.DbType.String, InfoName);
                 DBBase.SetParameter("@InfoValue", System.Data.DbType.String, InfoValue);
-                if (DBBase.ExecuteNonQuery() > 0)
-                    DataBaseVersion = InfoValue;
+                Saved = DBBase.ExecuteNonQuery() > 0;
             }
+            // A saved DEFAULTDATA value is the default data's version; any other, the database's.
+            if (Saved && InfoName == "DEFAULTDATA")
+                DataDefaultVersion = InfoValue;
+            else if (Saved)
+                DataBaseVersion = InfoValue;
         }
 
         protected void UpgradeDataBaseVersion(string sVersion)

@@ -26,8 +26,12 @@ namespace JalmeRel.DataAccessLayer
             }
             set
             {
-                // The setter calls itself and overflows the stack if it is ever used.
-                this[Field, stinttype] = value;
+                // Replaces the condition with this field and type, or adds it when there is none.
+                TStintValue<E> Current = this[Field, stinttype];
+                if (Current == null)
+                    List.Add(value);
+                else
+                    List[List.IndexOf(Current)] = value;
             }
         }
 

@@ -3,6 +3,9 @@ using System.Data;
 using System.IO;
 using Xunit;
 
+// utilLogs appends to one file a day, so tests that log run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace JalmeRel.Tests
 {
     public class SQLiteSessionTests

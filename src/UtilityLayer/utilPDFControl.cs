@@ -61,9 +61,7 @@ namespace JalmeRel.UtilityLayer
         {
             Rectangle r = pagesize == Pagesize.A5 ? PageSize.A5 : PageSize.A4;
 
-            // The margins are handed on by position, so they arrive under different parameter
-            // names than they go in.
-            utilPDFControl pdf = new utilPDFControl(r, marginLeft, marginRight, marginTop, marginBottom);
+            utilPDFControl pdf = new utilPDFControl(r, marginTop, marginRight, marginBottom, marginLeft);
             return pdf;
         }
 
@@ -175,9 +173,8 @@ namespace JalmeRel.UtilityLayer
         {
             Rectangle r = pagesize == Pagesize.A5 ? PageSize.A5 : PageSize.A4;
             document.SetPageSize(r);
-            // SetMargins expects left, right, top, bottom, and these are passed in a different
-            // order.
-            document.SetMargins(marginTop, marginRight, marginBottom, marginLeft);
+            // SetMargins takes left, right, top, bottom.
+            document.SetMargins(marginLeft, marginRight, marginTop, marginBottom);
             document.NewPage();
             Chunk langsetting = new Chunk(" ");
             langsetting.SetLocalDestination("newpage");

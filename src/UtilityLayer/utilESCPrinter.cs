@@ -156,9 +156,8 @@ namespace JalmeRel.UtilityLayer
                 // PX2BYTE
                 for (i = 0; i < img.Height; i++)
                 {
-                    // Only whole groups of 8 columns are read here, so when the width is not a
-                    // multiple of 8 the last byte of each row stays zero.
-                    for (j = 0; j < img.Width / 8; j++)
+                    // Every byte of the row is read; pixels past the width count as white.
+                    for (j = 0; j < (img.Width + 7) / 8; j++)
                     {
                         //一個width是８個bits
                         for (int index = 0; index < 8; index++)

@@ -168,16 +168,18 @@ namespace JalmeRel.UtilityLayer
             }
             set
             {
-                // An XmlDocument's OwnerDocument is null, so this setter throws as soon as it is
-                // used.
-                MyDoc.OwnerDocument.RemoveAll();
+                // The nodes may belong to this document, so they are copied before it is cleared.
+                XmlNode[] Nodes = new XmlNode[value.Count];
+                for (int i = 0; i < Nodes.Length; i++)
+                    Nodes[i] = MyDoc.ImportNode(value[i], true);
+                MyDoc.RemoveAll();
                 //首先清除所有子節點
                 //Loop through all the child nodes of the selected node
 
-                foreach (XmlNode MyNode in value)
+                foreach (XmlNode MyNode in Nodes)
                 {
                     //和要加入的子節點
-                    MyDoc.OwnerDocument.AppendChild(MyNode);
+                    MyDoc.AppendChild(MyNode);
                 }
             }
         }

@@ -74,10 +74,10 @@ namespace JalmeRel.UtilityLayer
         {
             // 若有必要做欄位的更新套用，請改以下 SQL
             string query = string.Format("select * from [{0}$]", EscapeName(SourceTable.TableName));
-            // The connection string is passed as the command text, and the command has no
-            // connection.
-            using (OleDbCommand cmdUpdate = new OleDbCommand(this.CommectionString))
+            using (OleDbConnection conn = new OleDbConnection(this.CommectionString))
+            using (OleDbCommand cmdUpdate = conn.CreateCommand())
             {
+                conn.Open();
                 // 動態加上 Excel 欄位
                 string fields = "";
                 foreach (DataColumn dc in SourceTable.Columns)

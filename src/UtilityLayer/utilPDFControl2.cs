@@ -25,9 +25,8 @@ namespace JalmeRel.UtilityLayer
             get
             {
                 // CurrentPageIndex starts at -1, so before any page is added or selected this
-                // still returns null; a negative index set through ChangePage also passes this
-                // check and would throw.
-                if (document.Pages.Count > CurrentPageIndex)
+                // returns null, as it does for a negative index set through ChangePage.
+                if (CurrentPageIndex >= 0 && document.Pages.Count > CurrentPageIndex)
                     return document.Pages[CurrentPageIndex];
                 else
                     return null;

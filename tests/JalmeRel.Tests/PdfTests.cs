@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using iTextSharp.text.pdf;
 using JalmeRel.UtilityLayer;
 using Xunit;
@@ -12,10 +13,19 @@ namespace JalmeRel.Tests
     {
         static string NewPath(string Name) { return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), Name); }
 
-        static string PdfText(string FilePath)
+        /// <summary>
+        /// What a poppler tool prints for the file: pdftotext its text, pdfimages -list its images.
+        /// </summary>
+        internal static string Poppler(string Tool, string FilePath)
         {
-            using (Process p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + FilePath + "\" -") { RedirectStandardOutput = true, UseShellExecute = false }))
+            string Arguments = Tool == "pdftotext" ? "\"" + FilePath + "\" -" : "-list \"" + FilePath + "\"";
+            using (Process p = Process.Start(new ProcessStartInfo(Tool, Arguments) { RedirectStandardOutput = true, UseShellExecute = false }))
                 return p.StandardOutput.ReadToEnd();
+        }
+
+        internal static int ImageCount(string FilePath)
+        {
+            return Poppler("pdfimages", FilePath).Split('\n').Count(l => l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ElementAtOrDefault(2) == "image");
         }
 
         [Fact]
@@ -32,11 +42,11 @@ namespace JalmeRel.Tests
                 Pdf.DrawCircle(300, 400, 20);
                 Pdf.DrawImage(40, 600, 32, 32, Logo);
             }
-            string Text = PdfText(FilePath);
+            string Text = Poppler("pdftotext", FilePath);
             Assert.Contains("發票 Invoice", Text);
             Assert.Contains("品名", Text);
             Assert.Contains("120.00", Text);
-            Assert.Contains("/Subtype/Image", File.ReadAllText(FilePath, System.Text.Encoding.ASCII));
+            Assert.Equal(1, ImageCount(FilePath));
         }
 
         [Fact]

@@ -41,7 +41,7 @@ namespace JalmeRel.Tests
         }
 
         [Fact]
-        public void SendFromConfigAndToGivenHost()
+        public async Task SendFromConfigAndToGivenHost()
         {
             TcpListener Listener = new TcpListener(IPAddress.Loopback, 2525);
             Listener.Start();
@@ -54,7 +54,7 @@ namespace JalmeRel.Tests
                     Mail.MailBcc.Add("boss@example.com");
                     Assert.True(Mail.Send());
                 }
-                string Session = Received.Result;
+                string Session = await Received;
                 Assert.Contains("MAIL FROM:<shop@example.com>", Session);
                 Assert.Contains("RCPT TO:<cook@example.com>", Session);
                 Assert.Contains("RCPT TO:<boss@example.com>", Session);
@@ -66,7 +66,7 @@ namespace JalmeRel.Tests
                     Mail.Mailcc.Add("cook@example.com");
                     Assert.True(Mail.Send("127.0.0.1", 2525, "waiter", "pw", false));
                 }
-                Session = Received.Result;
+                Session = await Received;
                 Assert.Contains("AUTH PLAIN " + System.Convert.ToBase64String(Encoding.ASCII.GetBytes("\0waiter\0pw")), Session);
                 Assert.Contains("MAIL FROM:<waiter@example.com>", Session);
                 Assert.Contains("RCPT TO:<cook@example.com>", Session);

@@ -1,0 +1,115 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using JalmeRel.UtilityLayer;
+using Xunit;
+
+namespace JalmeRel.Tests
+{
+    public class ExcelTests
+    {
+        static string NewPath(string Name) { return Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName, Name); }
+
+        static DataTable Menu(string NameColumn = "Name")
+        {
+            DataTable dt = new DataTable("Menu");
+            dt.Columns.Add("Id", typeof(int));
+            dt.Columns.Add(NameColumn, typeof(string));
+            dt.Rows.Add(1, "鐵板麵");
+            dt.Rows.Add(2, DBNull.Value);
+            return dt;
+        }
+
+        [Fact]
+        public void XlsReportReadsBack()
+        {
+            string FilePath = NewPath("menu.xls");
+            using (utilExcelReport Report = new utilExcelReport())
+            {
+                Report.WriteExcelTable("Menu", Menu());
+                Report.WriteExcelTable("Empty", new DataTable());
+                utilExcelReport.MyCell Cell = Report.CreateSheet("Notes").GetCell(1, 2);
+                Cell.SetCellValue("a\nb");
+                Report.SetBoldweightFont(Cell);
+                Assert.Null(Report.GetSheet("Missing"));
+                Report.SaveAs(FilePath);
+            }
+            using (utilExcelReader Reader = utilExcelReader.Open(FilePath))
+            {
+                Assert.Equal(new[] { "Menu", "Empty", "Notes" }, Reader.SheetNames);
+                DataTable dt = Reader.ReadExcelAsTable("Menu", true);
+                Assert.Equal(new object[] { "1", "鐵板麵", "2", "" }, new[] { dt.Rows[0][0], dt.Rows[0][1], dt.Rows[1][0], dt.Rows[1][1] });
+                Assert.Equal(3, Reader.GetRowCount(0));
+                Assert.Equal(new[] { "Id", "Name" }, Reader.GetRowStrings("Menu", 0));
+                Assert.Equal("a\nb", Reader.GetCellString(2, 1, 2));
+                Assert.Equal(1, Reader.GetRowCount("Empty"));
+                Assert.Throws<NullReferenceException>(() => Reader.ReadExcelAsTable("Missing", true));
+            }
+        }
+
+        [Fact]
+        public void XlsxReportReadsBackTypedCells()
+        {
+            string FilePath = NewPath("menu.xlsx");
+            using (utilExcelReportX Report = new utilExcelReportX())
+            {
+                utilExcelReportX.MySheet Sheet = Report.CreateSheet("Prices");
+                Sheet.GetCell(0, 0).SetCellValue("Price");
+                Sheet.GetCell(0, 1).SetCellValue("Open");
+                Sheet.GetCell(1, 0).SetCellValue(12.5);
+                Sheet.GetCell(1, 1).SetCellValue(true);
+                Report.SetCellBorder(Sheet.GetCell(1, 0));
+                Report.WriteExcelTable("Menu", Menu());
+                Report.SaveAs(FilePath);
+            }
+            using (utilExcelReaderX Reader = utilExcelReaderX.Open(FilePath))
+            {
+                DataTable Prices = Reader.ReadExcelAsTable(0, true);
+                Assert.Equal(new object[] { "12.5", "True" }, Prices.Rows[0].ItemArray);
+                Assert.Equal("鐵板麵", Reader.GetCellString("Menu", 1, 1));
+                Assert.Equal(2, Reader.SheetCount);
+            }
+        }
+
+        [Fact]
+        public void ExcelControlWritesSavesAndOpens()
+        {
+            string FilePath = NewPath("control.xlsx");
+            using (utilExcelControl Excel = utilExcelControl.CreateExcel())
+            {
+                Excel.WriteToSheet("Menu", Menu(), false, 2, 1);
+                Assert.Equal(new[] { "Menu", "Sheet1" }, Excel.GetSheetNames());
+                Excel.SaveAs(FilePath);
+            }
+            using (utilExcelControl Excel = utilExcelControl.OpenExcel(FilePath))
+            {
+                Excel.WriteToSheet("Menu", Menu("Dish"), false, 2, 3);
+                Excel.WriteToSheet("Menu", Menu("Dish"), false, 2, 1);
+                Excel.Save();
+            }
+            using (utilExcelReaderX Reader = utilExcelReaderX.Open(FilePath))
+            {
+                Assert.Equal(new[] { "Id", "Name", "Id", "Dish" }, Reader.GetRowStrings("Menu", 0));
+                Assert.Equal("鐵板麵", Reader.GetCellString("Menu", 1, 3));
+            }
+            using (utilExcelControl Excel = utilExcelControl.OpenExcel(FilePath))
+            {
+                Excel.WriteToSheet("Menu", Menu("Dish"), true, 2, 1);
+                Excel.WriteToSheet("Menu", Menu(), true, 1, 5);
+                Excel.Save();
+            }
+            using (utilExcelReaderX Reader = utilExcelReaderX.Open(FilePath))
+                Assert.Equal(new[] { "Id", "Dish", "Id", "Dish", "1", "鐵板麵" }, Reader.GetRowStrings("Menu", 0));
+        }
+
+        [Fact]
+        public void CsvHasHeaderAndRows()
+        {
+            string FilePath = NewPath("menu.csv");
+            using (utilCSVReport Csv = new utilCSVReport(FilePath))
+                Csv.ExportTable(Menu());
+            Assert.Equal(new[] { "Id,Name", "1,鐵板麵", "2," }, File.ReadAllLines(FilePath));
+        }
+    }
+}

@@ -69,18 +69,20 @@ namespace JalmeRel.UtilityLayer
 				des.IV = ASCIIEncoding.ASCII.GetBytes(sIV);
 				using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
 				{
-					using (CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(), CryptoStreamMode.Write))
+					// The try holds the using too, since disposing a stream that failed to decrypt
+					// throws again.
+					try
 					{
-						try
+						using (CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(), CryptoStreamMode.Write))
 						{
 							cs.Write(inputByteArray, 0, inputByteArray.Length);
 							cs.FlushFinalBlock();
 							return Encoding.Default.GetString(ms.ToArray());
 						}
-						catch (System.Security.Cryptography.CryptographicException)
-						{
-							return "N/A";
-						}
+					}
+					catch (System.Security.Cryptography.CryptographicException)
+					{
+						return "N/A";
 					}
 				}
 			}

@@ -68,11 +68,9 @@ namespace JalmeRel.Tests
         [Fact]
         public void TypedCrudWithConditions()
         {
-            using (TSQLite32 db = new TSQLite32(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "f.sqlite")))
+            using (TSQLite32 db = SQLiteSessionTests.NewSession("create table Food(Id integer primary key, Name ntext, Price real)"))
             using (FoodAccess Access = new FoodAccess())
             {
-                db.UpDateText = "create table Food(Id integer primary key, Name ntext, Price real)";
-                db.ExecuteNonQuery();
                 Assert.True(Access.InserObject(new Food { Id = 1, Name = "Tea", Price = 40 }, db));
                 Assert.True(Access.InserObject(new Food { Id = 2, Name = "Noodles", Price = 120 }, db));
                 Assert.True(Access.InserObject(new Food { Id = 3, Name = "Rice", Price = 100 }, db));

@@ -11,7 +11,7 @@ namespace JalmeRel.Tests
         [Fact]
         public void SQLiteTableLifeCycle()
         {
-            using (TSQLite32 db = new TSQLite32(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "m.sqlite")))
+            using (TSQLite32 db = SQLiteSessionTests.NewSession())
             using (TSQLiteDbMaintain Maintain = new TSQLiteDbMaintain(db))
             {
                 DataTable Table = new DataTable("Goods");

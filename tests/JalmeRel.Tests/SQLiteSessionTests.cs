@@ -50,11 +50,21 @@ namespace JalmeRel.Tests
         /// </summary>
         static TSQLite32 FoodSession()
         {
-            TSQLite32 db = new TSQLite32(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "f.sqlite"));
-            db.UpDateText = "create table Food(Id integer primary key, Name ntext)";
-            db.ExecuteNonQuery();
-            db.UpDateText = "insert into Food(Id, Name) values(1,'F1'),(2,'F2'),(3,'F3'),(4,'F4'),(5,'F5')";
-            db.ExecuteNonQuery();
+            return NewSession("create table Food(Id integer primary key, Name ntext)",
+                "insert into Food(Id, Name) values(1,'F1'),(2,'F2'),(3,'F3'),(4,'F4'),(5,'F5')");
+        }
+
+        /// <summary>
+        /// A session on a new file in a new folder, after the given statements.
+        /// </summary>
+        internal static TSQLite32 NewSession(params string[] Statements)
+        {
+            TSQLite32 db = new TSQLite32(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "test.sqlite"));
+            foreach (string Sql in Statements)
+            {
+                db.UpDateText = Sql;
+                db.ExecuteNonQuery();
+            }
             return db;
         }
 

@@ -51,11 +51,9 @@ namespace JalmeRel.Tests
         [Fact]
         public void ConditionTextsOfEachStintType()
         {
-            using (TSQLite32 db = new TSQLite32(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "s.sqlite")))
+            using (TSQLite32 db = SQLiteSessionTests.NewSession("create table Food(Id integer primary key, Name ntext, Price real)"))
             using (FoodAccess Access = new FoodAccess())
             {
-                db.UpDateText = "create table Food(Id integer primary key, Name ntext, Price real)";
-                db.ExecuteNonQuery();
                 TStint<FoodField> Stint = new TStint<FoodField>();
                 Stint.AddStint(FoodField.Name, "tea", StintType.Equal, IgnoreCase.Ignore);
                 Stint.AddStint(FoodField.Name, DBNull.Value, StintType.Not);
@@ -82,7 +80,8 @@ namespace JalmeRel.Tests
                 TOleDataBase.GetExeclConnectionString("b.xls", false, true));
             Assert.Equal("Provider=vfpoledb;Data Source=/data/shop.dbc;Collating Sequence=machine;", TOleDataBase.GetVFPConnectionString("/data/shop.dbc"));
 
-            TSQLite32 db = new TSQLite32(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "o.sqlite")) { ParamCharacter = ":" };
+            TSQLite32 db = SQLiteSessionTests.NewSession();
+            db.ParamCharacter = ":";
             Assert.Equal(":", new OleOracleDataAccess(db).ParamCharacter);
             using (MSDataAccess Access = new MSDataAccess(db))
             {

@@ -10,10 +10,8 @@ namespace JalmeRel.Tests
         [Fact]
         public void CommitAndRollbackLeaveTheSessionUsable()
         {
-            using (TSQLite32 db = new TSQLite32(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "t.sqlite")))
+            using (TSQLite32 db = SQLiteSessionTests.NewSession("create table T(Id integer)"))
             {
-                db.UpDateText = "create table T(Id integer)";
-                db.ExecuteNonQuery();
                 Func<int, int> Insert = Id =>
                 {
                     db.UpDateText = "insert into T(Id) values(@Id)";

@@ -101,9 +101,7 @@ namespace JalmeRel.DbMaintain
         {
             DBBase.UpDateText = string.Format("alter table {0} alter column {1} {2} {3}", TableName, ColumnName, NewColumnType, IsNotNull ? "not null" : "null");
             DBBase.ExecuteNonQuery();
-            // Succeeds when the column is still there with the nullability asked for.
-            DataColumn Column = GetSchemaColumn(TableName, ColumnName);
-            return Column != null && Column.AllowDBNull != IsNotNull;
+            return HasColumn(TableName, ColumnName, IsNotNull);
         }
 
         public bool DropColumn(string TableName, string ColumnName)
@@ -111,6 +109,15 @@ namespace JalmeRel.DbMaintain
             DBBase.UpDateText = string.Format("alter table {0} drop column {1}", TableName, ColumnName);
             DBBase.ExecuteNonQuery();
             return DBBase.IsTableExist(TableName) && GetSchemaColumn(TableName, ColumnName) == null;
+        }
+
+        /// <summary>
+        /// True when the column is there with the nullability asked for.
+        /// </summary>
+        protected bool HasColumn(string TableName, string ColumnName, bool IsNotNull)
+        {
+            DataColumn Column = GetSchemaColumn(TableName, ColumnName);
+            return Column != null && Column.AllowDBNull != IsNotNull;
         }
 
         protected DataColumn GetSchemaColumn(string TableName, string ColumnName)

@@ -89,9 +89,7 @@ namespace JalmeRel.DbMaintain
                 }
             }
             if (OwnTransaction) DBBase.Commit();
-
-            DataColumn Column = GetSchemaColumn(TableName, ColumnName);
-            return Column != null && Column.AllowDBNull != IsNotNull;
+            return HasColumn(TableName, ColumnName, IsNotNull);
         }
     }
 }

@@ -524,8 +524,8 @@ namespace JalmeRel {
         /// <param name="CommandText"></param>
         /// <returns></returns>
         public string ReplaceParamValue(string CommandText) {
-            // Purely textual. A name is replaced only when followed by ")", "," or a space, so a
-            // name at the very end of the text stays as is. Every non-null value, numbers
+            // Purely textual. A name is replaced only when followed by ")", "," or a space, or
+            // when it ends the text. Every non-null value, numbers
             // included, becomes a quoted literal with quotes doubled: O'Neil becomes 'O''Neil'.
             string strpar = CommandText;
             foreach (IDataParameter j in dbParameters) {
@@ -535,6 +535,8 @@ namespace JalmeRel {
                 strpar = strpar.Replace(j.ParameterName + ")", temp + ")");
                 strpar = strpar.Replace(j.ParameterName + ",", temp + ",");
                 strpar = strpar.Replace(j.ParameterName + " ", temp + " ");
+                if (strpar.EndsWith(j.ParameterName))
+                    strpar = strpar.Substring(0, strpar.Length - j.ParameterName.Length) + temp;
             }
             return strpar;
         }

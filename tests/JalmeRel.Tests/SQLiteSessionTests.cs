@@ -137,11 +137,11 @@ namespace JalmeRel.Tests
         {
             using (TSQLite32 db = FoodSession())
             {
-                db.SelectText = "select * from Food where Name = @Name and Id in (@Id, @Other) or Name = @Name";
+                db.SelectText = "select * from Food where Name = @Name and Id in (@Id, @Other, @IdX) or Name = @Name";
                 db.SetParameter("@Name", DbType.String, "O'Neil");
                 db.SetParameter("@Id", DbType.Int32, 2);
                 db.SetParameter("@Other", DbType.Int32, null);
-                Assert.Equal("select * from Food where Name = 'O''Neil' and Id in ('2', null) or Name = @Name", db.ReplaceParamValue(db.SelectText));
+                Assert.Equal("select * from Food where Name = 'O''Neil' and Id in ('2', null, @IdX) or Name = 'O''Neil'", db.ReplaceParamValue(db.SelectText));
                 db.ReplaceCommandParamText = true;
                 Assert.StartsWith("select * from Food where Name = 'O''Neil' and", db.SelectText);
             }

@@ -143,10 +143,10 @@ namespace JalmeRel.UtilityLayer
         {
             IRow row = sheet.GetRow(rownum);
             // Only the cells that exist are listed, so a blank cell in between moves the later
-            // values. A non-text cell throws.
+            // values.
             string[] SS = new string[row.Cells.Count];
             for(int i = 0; i < row.Cells.Count; i++)
-                SS[i] = row.Cells[i].StringCellValue;
+                SS[i] = ParentSys.ToString(GetCellValue(row.Cells[i]), "");
             return SS;
         }
         /// <summary>
@@ -177,7 +177,7 @@ namespace JalmeRel.UtilityLayer
         {
             IRow row = sheet.GetRow(rownum);
             ICell cell = row.GetCell(cellnum);
-            return cell.StringCellValue;
+            return cell.CellType == CellType.Blank ? "" : ParentSys.ToString(GetCellValue(cell));
         }
         /// <summary>
         /// 讀取 Cell 中之資料，依格式：數值型、布林值、日期時間、字串型。

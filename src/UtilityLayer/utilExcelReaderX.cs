@@ -150,10 +150,10 @@ namespace JalmeRel.UtilityLayer
         {
             IRow row = sheet.GetRow(rownum);
             // Row.Cells holds only the cells that exist, so a blank cell in between moves later
-            // values into earlier slots. A non-text cell throws.
+            // values into earlier slots.
             string[] SS = new string[row.Cells.Count];
             for(int i = 0; i < row.Cells.Count; i++)
-                SS[i] = row.Cells[i].StringCellValue;
+                SS[i] = ParentSys.ToString(GetCellValue(row.Cells[i]), "");
             return SS;
         }
         /// <summary>
@@ -184,8 +184,8 @@ namespace JalmeRel.UtilityLayer
         {
             IRow row = sheet.GetRow(rownum);
             ICell cell = row.GetCell(cellnum);
-            // Throws when the row or cell is missing, or when the cell is not text.
-            return cell.StringCellValue;
+            // Throws when the row or cell is missing.
+            return cell.CellType == CellType.Blank ? "" : ParentSys.ToString(GetCellValue(cell));
         }
         /// <summary>
         /// 讀取 Cell 中之資料，依格式：數值型、布林值、日期時間、字串型。

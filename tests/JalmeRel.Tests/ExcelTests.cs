@@ -29,7 +29,11 @@ namespace JalmeRel.Tests
             {
                 Report.WriteExcelTable("Menu", Menu());
                 Report.WriteExcelTable("Empty", new DataTable());
-                utilExcelReport.MyCell Cell = Report.CreateSheet("Notes").GetCell(1, 2);
+                utilExcelReport.MySheet Notes = Report.CreateSheet("Notes");
+                Notes.GetCell(0, 0).SetCellValue(12.5);
+                Notes.GetCell(0, 1).SetCellValue(new DateTime(2024, 1, 1));
+                Notes.GetCell(0, 2).SetCellValue(true);
+                utilExcelReport.MyCell Cell = Notes.GetCell(1, 2);
                 Cell.SetCellValue("a\nb");
                 Report.SetBoldweightFont(Cell);
                 Assert.Null(Report.GetSheet("Missing"));
@@ -43,6 +47,8 @@ namespace JalmeRel.Tests
                 Assert.Equal(3, Reader.GetRowCount(0));
                 Assert.Equal(new[] { "Id", "Name" }, Reader.GetRowStrings("Menu", 0));
                 Assert.Equal("a\nb", Reader.GetCellString(2, 1, 2));
+                Assert.Equal(new[] { "12.5", "45292", "True" }, Reader.GetRowStrings("Notes", 0));
+                Assert.Equal("45292", Reader.GetCellString(2, 0, 1));
                 Assert.Equal(1, Reader.GetRowCount("Empty"));
                 Assert.Throws<NullReferenceException>(() => Reader.ReadExcelAsTable("Missing", true));
             }
@@ -59,6 +65,7 @@ namespace JalmeRel.Tests
                 Sheet.GetCell(0, 1).SetCellValue("Open");
                 Sheet.GetCell(1, 0).SetCellValue(12.5);
                 Sheet.GetCell(1, 1).SetCellValue(true);
+                Sheet.GetCell(1, 2).SetCellValue(new DateTime(2024, 1, 1));
                 Report.SetCellBorder(Sheet.GetCell(1, 0));
                 Report.WriteExcelTable("Menu", Menu());
                 Report.SaveAs(FilePath);
@@ -68,6 +75,8 @@ namespace JalmeRel.Tests
                 DataTable Prices = Reader.ReadExcelAsTable(0, true);
                 Assert.Equal(new object[] { "12.5", "True" }, Prices.Rows[0].ItemArray);
                 Assert.Equal("鐵板麵", Reader.GetCellString("Menu", 1, 1));
+                Assert.Equal(new[] { "12.5", "True", "45292" }, Reader.GetRowStrings("Prices", 1));
+                Assert.Equal("True", Reader.GetCellString(0, 1, 1));
                 Assert.Equal(2, Reader.SheetCount);
             }
         }

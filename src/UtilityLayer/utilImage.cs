@@ -139,7 +139,8 @@ namespace JalmeRel.UtilityLayer
             Rectangle rect = new Rectangle(0, 0, width, height);
             Bitmap bitmap = new Bitmap(width, height);
             // Copies the source DPI so the print size scales with the pixel size.
-            bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+            if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+                bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 
             using (Graphics g = Graphics.FromImage(bitmap))
             {

@@ -75,6 +75,8 @@ namespace JalmeRel.Tests
             string Source = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
             using (Bitmap Photo = new Bitmap(400, 300))
             {
+                using (Bitmap Asked = utilImage.ResizeImage(Photo, 120, 90))
+                    Assert.Equal(new Size(120, 90), Asked.Size);
                 Photo.SetResolution(144, 144);
                 Assert.Equal(ImageFormat.MemoryBmp, utilImage.GetImageFormat(Photo));
                 using (Image Thumb = utilImage.GetThumbnailImage(Photo, 0, 50))

@@ -281,11 +281,13 @@ namespace JalmeRel {
                         dt = Extractor(reader);
                     }
                 }
-                isLock = false;
                 return dt;
             } catch (DbException e) {
                 utilLogs.WriterMessage("IDataBase", "GetDataReader _# SQL : " + dbCommand.CommandText + "->" + e.Message.ToString());
                 return null;
+            } finally {
+                // Released however the call ends, so a failed read does not block the later ones.
+                isLock = false;
             }
         }
 
@@ -325,10 +327,10 @@ namespace JalmeRel {
                     }
                 }
 
-                isLock = false;
-
             } catch (DbException e) {
                 utilLogs.WriterMessage("IDataBase", "GetDataReader _# SQL : " + dbCommand.CommandText + "->" + e.Message.ToString());
+            } finally {
+                isLock = false;
             }
         }
 
@@ -525,12 +527,12 @@ namespace JalmeRel {
         /// <returns></returns>
         public string ReplaceParamValue(string CommandText) {
             // Purely textual. A name is replaced only when followed by ")", "," or a space, or
-            // when it ends the text. Every non-null value, numbers
+            // when it ends the text. null and DBNull become null; every other value, numbers
             // included, becomes a quoted literal with quotes doubled: O'Neil becomes 'O''Neil'.
             string strpar = CommandText;
             foreach (IDataParameter j in dbParameters) {
                 string temp = "null";
-                if (j.Value != null)
+                if (j.Value != null && j.Value != DBNull.Value)
                     temp = "'" + ParentSys.ToString(j.Value).Replace("'", "''") + "'";
                 strpar = strpar.Replace(j.ParameterName + ")", temp + ")");
                 strpar = strpar.Replace(j.ParameterName + ",", temp + ",");

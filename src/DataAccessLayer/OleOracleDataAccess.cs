@@ -4,9 +4,11 @@ namespace JalmeRel.DataAccessLayer
 {
     public class OleOracleDataAccess : JalmeRel.Data.SqlBuilder.InteSqlBuilder, IDisposable
     {
-        public void Dispose() { }
+        // Only a connection opened here from a connection string is closed here.
+        private bool OwnsDBBase = false;
+        public void Dispose() { if (OwnsDBBase) DBBase.Dispose(); }
 
-        public OleOracleDataAccess(string ConnectionString) : this(new TOleOralcDataBase(ConnectionString)) { }
+        public OleOracleDataAccess(string ConnectionString) : this(new TOleOralcDataBase(ConnectionString)) { OwnsDBBase = true; }
         public OleOracleDataAccess(IDataBase DBBase)
         {
             this.DBBase = DBBase;

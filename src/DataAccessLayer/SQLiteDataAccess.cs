@@ -5,12 +5,14 @@ namespace JalmeRel.DataAccessLayer
     public abstract class SQLiteDataAccess : JalmeRel.Data.SqlBuilder.InteSqlBuilder, IDisposable
     {
         protected abstract void CheckDbVersion(TSQLite32 DBBase);
-        public void Dispose() { }
+        // Only a session opened here from a file path is closed here; a given one stays the caller's.
+        private bool OwnsDBBase = false;
+        public void Dispose() { if (OwnsDBBase) DBBase.Dispose(); }
         /// <summary>
         /// The onCreate callback goes to TSQLite32, which may run it while opening or creating the
         /// file.
         /// </summary>
-        public SQLiteDataAccess(string FilePath, TSQLite32.onCreateDelegate onCreate) : this(new TSQLite32(FilePath, onCreate)) {}
+        public SQLiteDataAccess(string FilePath, TSQLite32.onCreateDelegate onCreate) : this(new TSQLite32(FilePath, onCreate)) { OwnsDBBase = true; }
         public SQLiteDataAccess(IDataBase DBBase)
         {
             this.DBBase = DBBase;

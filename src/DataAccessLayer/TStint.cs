@@ -14,9 +14,9 @@ namespace JalmeRel.DataAccessLayer
                 TStintValue<E> result = null;
                 foreach (TStintValue<E> v in List)
                 {
-                    // Field.Equals is called on a Like entry too, where Field is default(E), so it
-                    // can match an enum's zero value.
-                    if (v.Field.Equals(Field) && v.SType == stinttype)
+                    // A Like entry has no single Field (it stays default(E)), so it is never matched
+                    // here; it would otherwise stand for an enum's zero value.
+                    if (!v.isLike && v.Field.Equals(Field) && v.SType == stinttype)
                     {
                         result = v;
                         break;

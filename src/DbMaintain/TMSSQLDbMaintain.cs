@@ -10,8 +10,8 @@ namespace JalmeRel.DbMaintain
         { }
 
         /// <summary>
-        /// These are the type names written into CREATE TABLE. Byte through Int64 all become
-        /// "Int32", and unlisted types become "Object".
+        /// These are the T-SQL type names written into CREATE TABLE. Byte through Int32 become
+        /// "int", Int64 "bigint", and unlisted types become "sql_variant".
         /// </summary>
         protected override string GetDbTypeString(Type type)
         {
@@ -20,27 +20,29 @@ namespace JalmeRel.DbMaintain
             {
                 case "Boolean":
                 case "bool":
-                    r = "Boolean";
+                    r = "bit";
                     break;
                 case "DateTime":
-                    r = "DateTime";
+                    r = "datetime";
                     break;
                 case "Guid":
                 case "String":
-                    r = "String";
+                    r = "nvarchar(4000)";
                     break;
                 case "Byte":
                 case "Int16":
                 case "Int32":
+                    r = "int";
+                    break;
                 case "Int64":
-                    r = "Int32";
+                    r = "bigint";
                     break;
                 case "Decimal":
                 case "Double":
-                    r = "Double";
+                    r = "float";
                     break;
                 default:
-                    r = "Object";
+                    r = "sql_variant";
                     break;
             }
             return r;

@@ -34,18 +34,20 @@ namespace JalmeRel.DbSchemaReader
 
             switch (DbTypeName)
             {
-                case "bigint":
-                case "numeric":
                 case "bit":
                     tn = "Boolean";
                     break;
+                case "bigint":
+                    tn = "Int64";
+                    break;
                 case "smallint":
-                case "smallmoney":
                 case "int":
                 case "tinyint":
                     tn = "Int32";
                     break;
+                case "numeric":
                 case "decimal":
+                case "smallmoney":
                 case "money":
                     tn = "Double";
                     break;
@@ -229,7 +231,7 @@ namespace JalmeRel.DbSchemaReader
         /// <returns></returns>
         public string GetTableDescription(string TableName)
         {
-            DBBase.SelectText = "SELECT value FROM ::fn_listextendedproperty(NULL, 'user', 'dbo', 'table', @TableName, null, null)";
+            DBBase.SelectText = "SELECT value FROM ::fn_listextendedproperty('MS_Description', 'user', 'dbo', 'table', @TableName, null, null)";
             DBBase.SetParameter("@TableName", System.Data.DbType.String, TableName);
             // A table with no MS_Description returns null, which becomes "".
             return (string)DBBase.ExecuteScalar() ?? "";
@@ -242,7 +244,7 @@ namespace JalmeRel.DbSchemaReader
         /// <returns></returns>
         public string GetColumnDescription(string TableName,string ColumnName)
         {
-            DBBase.SelectText = "SELECT value FROM ::fn_listextendedproperty(NULL, 'user', 'dbo', 'table', @TableName, 'Column', @ColumnName)";
+            DBBase.SelectText = "SELECT value FROM ::fn_listextendedproperty('MS_Description', 'user', 'dbo', 'table', @TableName, 'Column', @ColumnName)";
             DBBase.SetParameter("@TableName", System.Data.DbType.String, TableName);
             DBBase.SetParameter("@ColumnName", System.Data.DbType.String, ColumnName);
             return (string)DBBase.ExecuteScalar()??"";

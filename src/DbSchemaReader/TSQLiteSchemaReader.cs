@@ -31,19 +31,20 @@ namespace JalmeRel.DbSchemaReader
             {
                 // This table matches the one in TMSSQLDbSchemaReader.GetTypeName; keep the two in
                 // step.
-                case "bigint":
-                case "numeric":
                 case "bit":
-                    // bigint and numeric map to "Boolean" here, not to a numeric type name.
                     tn = "Boolean";
                     break;
+                case "bigint":
+                    tn = "Int64";
+                    break;
                 case "smallint":
-                case "smallmoney":
                 case "int":
                 case "tinyint":
                     tn = "Int32";
                     break;
+                case "numeric":
                 case "decimal":
+                case "smallmoney":
                 case "money":
                     tn = "Double";
                     break;

@@ -96,6 +96,9 @@ namespace JalmeRel.Tests
                 Assert.True(Access.DeleteObject(Stint, db));
                 Assert.False(Access.CheckObject(Stint, db));
                 Assert.Null(Access.GetObject(Stint, db));
+                Stint.AddStintLike("e", FoodField.Name);
+                Stint.AddStint(FoodField.Id, 1, StintType.Like);
+                Assert.Equal(3, Stint.Count);
             }
         }
     }

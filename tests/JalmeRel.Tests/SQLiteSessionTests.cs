@@ -129,6 +129,7 @@ namespace JalmeRel.Tests
                 Assert.False(db.IsTableExist("O'Hara"));
                 Assert.Equal("String", TSQLiteSchemaReader.GetTypeName("nvarchar"));
                 Assert.Equal("Object", TSQLiteSchemaReader.GetTypeName("INTEGER"));
+                Assert.Equal("Int64", TSQLiteSchemaReader.GetTypeName("bigint"));
             }
         }
 
@@ -142,6 +143,8 @@ namespace JalmeRel.Tests
                 db.SetParameter("@Id", DbType.Int32, 2);
                 db.SetParameter("@Other", DbType.Int32, null);
                 Assert.Equal("select * from Food where Name = 'O''Neil' and Id in ('2', null, @IdX) or Name = 'O''Neil'", db.ReplaceParamValue(db.SelectText));
+                db.SetParameter("@Other", DbType.Int32, DBNull.Value);
+                Assert.Contains("('2', null, @IdX)", db.ReplaceParamValue(db.SelectText));
                 db.ReplaceCommandParamText = true;
                 Assert.StartsWith("select * from Food where Name = 'O''Neil' and", db.SelectText);
             }
@@ -161,6 +164,14 @@ namespace JalmeRel.Tests
                 Assert.False(db.IsHaveData());
                 Assert.Null(db.GetDataReader(r => new ArrayList()));
                 Assert.Throws<System.Data.SQLite.SQLiteException>(() => db.GetDataReader((IDataBase.ProcessLogicFromReader)((r, c) => { }), null));
+                db.SelectText = "select * from Food";
+                Assert.NotNull(db.GetDataReader(r => new ArrayList()));
+                db.SelectText = "select * from Nowhere";
+                db.GetDataReader((IDataBase.FillObjectFromReader)((r, c) => { }), null);
+                db.SelectText = "select * from Food";
+                bool Filled = false;
+                db.GetDataReader((IDataBase.FillObjectFromReader)((r, c) => Filled = true), null);
+                Assert.True(Filled);
                 Assert.Throws<NullReferenceException>(() => db.Commit());
             }
             string Log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", "IDataBase_" + DateTime.Now.ToString("yyyyMMdd") + ".log");

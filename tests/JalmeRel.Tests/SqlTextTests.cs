@@ -40,7 +40,7 @@ namespace JalmeRel.Tests
         {
             Assert.Equal(new[] {
                 "select distinct Id,Name from Food where (Id = @old_Id) and (Price > @Price) group by Name order by Id",
-                "select count(*) from (select Id,Name from Food where (Price > @Price) group by Name) QueryCount",
+                "select count(*) from (select Id,Name from Food where (Id = @old_Id) and (Price > @Price) group by Name) QueryCount",
                 "insert into Food(Name,Price)values(@Name,@Price)",
                 "update Food set Name = @Name,Price = @Price where (Id = @old_Id)",
                 "Delete from Food where (Id = @old_Id)",
@@ -67,11 +67,19 @@ namespace JalmeRel.Tests
             }
         }
 
+        class SqlServerTypes : JalmeRel.DbMaintain.TMSSQLDbMaintain
+        {
+            public SqlServerTypes() : base(null) { }
+            public string[] Of(params Type[] Types) { return Array.ConvertAll(Types, GetDbTypeString); }
+        }
+
         [Fact]
         public void SqlServerAndOleDbTexts()
         {
+            Assert.Equal(new[] { "bigint", "int", "nvarchar(4000)", "bit" }, new SqlServerTypes().Of(typeof(long), typeof(short), typeof(string), typeof(bool)));
             Assert.Equal("Int32", TMSSQLDbSchemaReader.GetTypeName("smallint"));
-            Assert.Equal("Boolean", TMSSQLDbSchemaReader.GetTypeName("bigint"));
+            Assert.Equal("Int64", TMSSQLDbSchemaReader.GetTypeName("bigint"));
+            Assert.Equal("Double", TMSSQLDbSchemaReader.GetTypeName("numeric"));
             Assert.Equal("DateTime", TMSSQLDbSchemaReader.GetTypeName("datetime2"));
             Assert.Equal("Object", TMSSQLDbSchemaReader.GetTypeName("xml"));
             Assert.Equal("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=a.xls;Extended Properties=\"Excel 8.0;HDR=No;IMEX=2\"",

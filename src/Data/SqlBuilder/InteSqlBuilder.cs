@@ -204,13 +204,9 @@ namespace JalmeRel.Data.SqlBuilder
                 string Fields = "*";
                 if (this.Fields.Length != 0)
                     Fields = string.Join(",", this.Fields);
-                string Cond = "";
-                // Only Conds are used here; key fields are left out of the count query.
-                if (Conds.Length != 0)
-                    Cond = " where (" + string.Join(") and (", Conds) + ")";
-
-                string Sql = "select {1} from {0}{2}";
-                Sql = string.Format(Sql, TableName, Fields, Cond);
+                // Keys and conditions filter the count as they filter the select.
+                string Sql = "select {1} from {0} {2}";
+                Sql = string.Format(Sql, TableName, Fields, GetWHEREString());
 
                 if (Groups.Length != 0)
                     Sql += " group by " + string.Join(",", Groups);

@@ -22,7 +22,7 @@ namespace JalmeRel.UtilityLayer
                 // as a cut or a drawer kick go out right away.
                 clientSock.NoDelay = true;
             }
-            catch(Exception ex) { throw ex; }
+            catch(Exception ex) { clientSock.Close(); throw ex; }
         }
         public void Dispose()
         {
@@ -33,7 +33,7 @@ namespace JalmeRel.UtilityLayer
                 clientSock.Disconnect(false);
                 clientSock.Close();
             }
-            catch (Exception ex) { throw ex; }
+            catch (Exception ex) { clientSock.Close(); throw ex; }
         }
         #region 列印指令
         /// <summary>
@@ -124,10 +124,11 @@ namespace JalmeRel.UtilityLayer
                 // 50 image gives 13 bytes per row, so 650 bytes.
                 size = (img.Width + 7) / 8 * img.Height;
 
-                // Splits size into four bytes, lowest first. For example, 650 gives size5 = 138
-                // and size4 = 2, while size3 and size1 stay 0.
-                var size1 = size / 0x1000000;
-                var size2 = size % 0x1000000;
+                // The parameter length counts the 10 bytes from 0x30 to the height, then the data.
+                // It is split into four bytes, lowest first. For example, 650 + 10 gives size5 =
+                // 148 and size4 = 2, while size3 and size1 stay 0.
+                var size1 = (size + 10) / 0x1000000;
+                var size2 = (size + 10) % 0x1000000;
                 var size3 = size2 / 0x10000;
                 size2 %= 0x10000;
                 var size4 = size2 / 0x100;
@@ -211,12 +212,11 @@ namespace JalmeRel.UtilityLayer
         /// </summary>
         private byte[] draw2PxPoint(Bitmap bmp)
         {
-            // Integer division drops the bottom rows when the height is not a multiple of 24. For
-            // example, a height of 50 prints only 2 bands, which is 48 rows.
-            int nbmpHight = bmp.Height / 24;
-            int bmpDataLength = bmp.Width * ((bmp.Height + 7) / 8);
-            // The buffer is sized from the whole height rounded up to 8 rows, so it can be longer
-            // than the bands written. The leftover bytes at the end are still sent as zeros.
+            // The height is rounded up to whole bands, so a height of 50 prints 3 bands; the rows
+            // past the image count as white.
+            int nbmpHight = (bmp.Height + 23) / 24;
+            int bmpDataLength = bmp.Width * nbmpHight * 3;
+            // Each band has 3 bytes a column, and its 5-byte header and line feed.
             byte[] data = new byte[bmpDataLength + (nbmpHight * 6) + 3];
             int i, j, k;
             int index = 0;

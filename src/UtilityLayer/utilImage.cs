@@ -49,7 +49,6 @@ namespace JalmeRel.UtilityLayer
             if (Height <= 0 && Width > 0) Height = Source.Height * Width / Source.Width;
             Image img = new Bitmap(Width, Height);
 
-            // This Graphics object is not disposed.
             Graphics g = Graphics.FromImage(img);
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
             g.SmoothingMode = SmoothingMode.HighQuality;
@@ -57,6 +56,7 @@ namespace JalmeRel.UtilityLayer
             // A transparent clear only has effect when the output format keeps alpha, such as Png.
             g.Clear(Color.Transparent);
             g.DrawImage(Source, new Rectangle(0, 0, Width, Height), new Rectangle(0, 0, Source.Width,Source.Height), GraphicsUnit.Pixel);
+            g.Dispose();
             return img;
         }
 
@@ -176,7 +176,7 @@ namespace JalmeRel.UtilityLayer
                 {
                     // Tag 274 is the EXIF Orientation tag. If both tags appear, the last one read
                     // wins.
-                    if (p.Id == 274 || p.Id == 5029)
+                    if (p.Id == 274 || p.Id == 0x5029)
                     {
                         //值為6表示需順時針旋轉90度
                         //值為3表示需順時針旋轉180度

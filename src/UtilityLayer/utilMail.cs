@@ -116,6 +116,8 @@ namespace JalmeRel.UtilityLayer
             this.Mail.From = FromAddress;
             this.Mail.Body = Body;
 
+            // A Send before this one already added them, so they are cleared before being added again.
+            this.Mail.To.Clear(); this.Mail.CC.Clear(); this.Mail.Bcc.Clear(); Mail.Attachments.Clear();
             // Every recipient is rebuilt so its display name uses the chosen Encoding.
             foreach (MailAddress sendto in MailTo)
                 this.Mail.To.Add(new MailAddress(sendto.Address, sendto.DisplayName, Encoding));
@@ -139,14 +141,13 @@ namespace JalmeRel.UtilityLayer
         /// <returns></returns>
         public bool Send()
         {
-            // Each call adds the recipients again, so sending twice on one instance duplicates the
-            // To, CC and attachments.
             SettingMail();
             this.Mail.Headers["Precedence"] = "bulk"; //offSet to Spam  
             try
             {
                 //Send --------------------------------------------------------------                                     
-                new SmtpClient().Send(Mail);
+                using (SmtpClient SmtpClient = new SmtpClient())
+                    SmtpClient.Send(Mail);
             }
             catch
             {
@@ -186,6 +187,10 @@ namespace JalmeRel.UtilityLayer
             catch
             {
                 return false;
+            }
+            finally
+            {
+                SmtpClient.Dispose();
             }
             return true;
         }

@@ -163,6 +163,9 @@ namespace JalmeRel.UtilityLayer
                     writer.DirectContent.AddTemplate(page, 1, 0, 0, 1, 0, 0);
                 }
             }
+            // The imported pages are written out now, so the source file can be closed.
+            writer.FreeReader(reader);
+            reader.Close();
 
         }
 

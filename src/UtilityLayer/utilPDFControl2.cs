@@ -252,6 +252,7 @@ namespace JalmeRel.UtilityLayer
                         {
                             height = ((double)(b.Height * width) / (double)b.Width);
                         }
+                        b.Dispose();
                     }
 
                     // A missing file is skipped without an error by the Exists check above.
@@ -261,6 +262,7 @@ namespace JalmeRel.UtilityLayer
                     {
                         xg.DrawImage(xi, new XRect(x, y, width, height));
                     }
+                    xi.Dispose();
                 }
             }
         }
@@ -294,7 +296,8 @@ namespace JalmeRel.UtilityLayer
                         }
                     }
 
-                    image.Save(ms, image.RawFormat);
+                    // A bitmap made in memory has no encoder of its own, so it is saved as PNG.
+                    image.Save(ms, image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.MemoryBmp) ? System.Drawing.Imaging.ImageFormat.Png : image.RawFormat);
                     // Save leaves the stream at its end; XImage must read from the start.
                     ms.Position = 0;  //记得Reset
 

@@ -245,11 +245,11 @@ namespace JalmeRel.UtilityLayer
         {
             XmlNodeList MyNodeList = MyDoc.GetElementsByTagName(TagName);
 
-            // Creating the element appends it as a document root, so this throws if a root element
-            // with another name already exists.
+            // Creating the element appends it under the root element, or as the root when there is
+            // none yet.
             if ((MyNodeList == null || MyNodeList.Count == 0) & IsCreateElement)
             {
-                MyDoc.AppendChild(MyDoc.CreateElement(TagName));
+                ((XmlNode)MyDoc.DocumentElement ?? MyDoc).AppendChild(MyDoc.CreateElement(TagName));
                 MyNodeList = MyDoc.GetElementsByTagName(TagName);
             }
 

@@ -36,9 +36,9 @@ namespace JalmeRel.UtilityLayer
             if (!File.Exists(IniPath))
             {
                 // Creates the folder ahead of time, because the write does not create missing
-                // folders. This throws when IniPath has no directory part.
+                // folders. A bare file name has no folder to create.
                 string dirname = Path.GetDirectoryName(IniPath);
-                if (!Directory.Exists(dirname)) Directory.CreateDirectory(dirname);
+                if (dirname != "" && !Directory.Exists(dirname)) Directory.CreateDirectory(dirname);
             }
             WritePrivateProfileString(Section, Key, Value, this.IniPath);
         }

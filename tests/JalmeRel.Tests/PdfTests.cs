@@ -73,6 +73,7 @@ namespace JalmeRel.Tests
                 // The first line sits at the same height against each page's top margin.
                 Assert.Equal(842 - 20 - float.Parse(First[3]), 595 - 30 - float.Parse(Second[3]));
             }
+            Assert.Contains("source", Poppler("pdftotext", FilePath));
         }
     }
 }

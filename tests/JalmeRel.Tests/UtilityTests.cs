@@ -121,7 +121,7 @@ namespace JalmeRel.Tests
             try
             {
                 Assert.Equal("text/x-jalme", utilMIME.MimeType("menu.JALME"));
-                Assert.Equal("application/octetstream", utilMIME.MimeType("menu"));
+                Assert.Equal("application/octet-stream", utilMIME.MimeType("menu"));
             }
             finally
             {

@@ -19,6 +19,7 @@ namespace JalmeRel.Tests
                 Xml.Attribute(Item, "Name", "茶");
                 Xml.Attribute(Item, "Name", "Tea");
                 Assert.Single(Xml.GetElementsByTagName("Item", false));
+                Assert.Equal("Shop", Xml.GetElementsByTagName("Price", true)[0].ParentNode.Name);
                 Assert.True(Xml.Save());
             }
             Assert.Null(utilXML.Open(FilePath + ".missing"));

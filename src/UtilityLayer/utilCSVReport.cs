@@ -36,7 +36,7 @@ namespace JalmeRel.UtilityLayer
 				foreach (DataColumn dc in SourceTable.Columns)
 				{
 					if (outputContent != "") outputContent += ",";
-					outputContent += dc.ColumnName.Trim();
+					outputContent += CsvField(dc.ColumnName.Trim());
 				}
 				data.WriteLine(outputContent);
 
@@ -47,11 +47,19 @@ namespace JalmeRel.UtilityLayer
 					for (int i = 0; i < SourceTable.Columns.Count; i++)
 					{
 						if (i > 0) outputContent += ",";
-						outputContent += dr[i].ToString();
+						outputContent += CsvField(dr[i].ToString());
 					}
 					data.WriteLine(outputContent);
 				}
 			}
+		}
+
+		/// <summary>
+		/// A value holding a comma, quote or line break is put in quotes, with its quotes doubled.
+		/// </summary>
+		private static string CsvField(string Value)
+		{
+			return Value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? Value : "\"" + Value.Replace("\"", "\"\"") + "\"";
 		}
 		#endregion
 

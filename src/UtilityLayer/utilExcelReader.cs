@@ -17,7 +17,8 @@ namespace JalmeRel.UtilityLayer
         HSSFWorkbook workbook = null;
         internal utilExcelReader(string FileNameFull)
         {
-            workbook = new HSSFWorkbook(new FileStream(FileNameFull, FileMode.Open));
+            // The file is only read; NPOI closes the stream once it has read the workbook.
+            workbook = new HSSFWorkbook(new FileStream(FileNameFull, FileMode.Open, FileAccess.Read));
         }
         #region 屬性
         /// <summary>
@@ -65,8 +66,8 @@ namespace JalmeRel.UtilityLayer
             return SheetToDataTable(sheet, IsHaveHDR);
         }
         /// <summary>
-        /// Row 0 always supplies the column names, and IsHaveHDR is not used. Header cells must
-        /// hold text and must not be missing.
+        /// Row 0 sets the columns; with IsHaveHDR its text cells name them, otherwise it is read as
+        /// data and the columns get default names.
         /// </summary>
         private DataTable SheetToDataTable(ISheet sheet, bool IsHaveHDR)
         {
@@ -74,20 +75,20 @@ namespace JalmeRel.UtilityLayer
             IRow headerRow = sheet.GetRow(0);
             int cellCount = headerRow.LastCellNum;
             for (int j = headerRow.FirstCellNum; j < cellCount; j++)
-                dt.Columns.Add(new DataColumn(headerRow.GetCell(j).StringCellValue));
+                dt.Columns.Add(new DataColumn(IsHaveHDR ? headerRow.GetCell(j)?.StringCellValue : null));
 
-           for (int i = (sheet.FirstRowNum + 1); i <= sheet.LastRowNum; i++)
+           for (int i = (sheet.FirstRowNum + (IsHaveHDR ? 1 : 0)); i <= sheet.LastRowNum; i++)
             {
                 IRow row = sheet.GetRow(i);
                 if (row == null) continue;
                 DataRow dr = dt.NewRow();
-                for (int j = row.FirstCellNum; j < cellCount; j++)
+                for (int j = headerRow.FirstCellNum; j < cellCount; j++)
                     if (row.GetCell(j) != null)
                     {
                         ICell cell = row.GetCell(j);
-                        // dr[j] uses the cell position as the column position. This only matches
-                        // when the header starts at column 0.
-                        dr[j] = GetCellValue(cell);
+                        // The columns start at the header's first cell, so the position is
+                        // counted from there.
+                        dr[j - headerRow.FirstCellNum] = GetCellValue(cell);
                     }
                 dt.Rows.Add(dr);
             }
@@ -142,11 +143,10 @@ namespace JalmeRel.UtilityLayer
         private string[] GetRowStrings(ISheet sheet, int rownum)
         {
             IRow row = sheet.GetRow(rownum);
-            // Only the cells that exist are listed, so a blank cell in between moves the later
-            // values.
-            string[] SS = new string[row.Cells.Count];
-            for(int i = 0; i < row.Cells.Count; i++)
-                SS[i] = ParentSys.ToString(GetCellValue(row.Cells[i]), "");
+            // Each cell stays at its own position; a missing cell in between gives "".
+            string[] SS = new string[Math.Max((int)row.LastCellNum, 0)];
+            for(int i = 0; i < SS.Length; i++)
+                SS[i] = row.GetCell(i) == null ? "" : ParentSys.ToString(GetCellValue(row.GetCell(i)), "");
             return SS;
         }
         /// <summary>
@@ -191,7 +191,8 @@ namespace JalmeRel.UtilityLayer
             {
                 if (cell.CellType != CellType.Blank)
                 {
-                    switch (cell.CellType)
+                    // A formula cell gives the value it last computed.
+                    switch (cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType)
                     {
                         case CellType.Numeric: // Number
                             if (DateUtil.IsCellDateFormatted(cell)) 
@@ -206,9 +207,6 @@ namespace JalmeRel.UtilityLayer
                         case CellType.Boolean: // Boolean
                             Value = cell.BooleanCellValue;
                             break;
-                        case CellType.Formula:
-                            Value = cell.CellFormula;
-                            break; 
                         default:
                             Value = cell.StringCellValue;
                             break;
@@ -221,7 +219,6 @@ namespace JalmeRel.UtilityLayer
         #endregion
         public void Dispose()
         {
-            // The FileStream opened in the constructor is not closed here.
             workbook = null;
             GC.Collect();
         }

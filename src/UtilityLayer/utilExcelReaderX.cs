@@ -6,8 +6,7 @@ using NPOI.SS.UserModel;
 namespace JalmeRel.UtilityLayer
 {
     /// <summary>
-    /// Reads .xlsx workbooks through NPOI. The file stream opened in the constructor stays open for
-    /// the life of this object.
+    /// Reads .xlsx workbooks through NPOI. The file is read whole in the constructor and closed.
     /// </summary>
     public class utilExcelReaderX : IDisposable
     {
@@ -18,8 +17,9 @@ namespace JalmeRel.UtilityLayer
         XSSFWorkbook workbook = null;
         internal utilExcelReaderX(string FileNameFull)
         {
-            // FileMode.Open throws if the file does not exist.
-            workbook = new XSSFWorkbook(new FileStream(FileNameFull, FileMode.Open));
+            // FileMode.Open throws if the file does not exist. The file is only read; NPOI closes
+            // the stream once it has read the workbook.
+            workbook = new XSSFWorkbook(new FileStream(FileNameFull, FileMode.Open, FileAccess.Read));
         }
         #region 屬性
         /// <summary>
@@ -67,8 +67,8 @@ namespace JalmeRel.UtilityLayer
             return SheetToDataTable(sheet, IsHaveHDR);
         }
         /// <summary>
-        /// Row 0 always supplies the column names. IsHaveHDR is not used, so the first row is never
-        /// read as data.
+        /// Row 0 sets the columns; with IsHaveHDR its text cells name them, otherwise it is read as
+        /// data and the columns get default names.
         /// </summary>
         private DataTable SheetToDataTable(ISheet sheet, bool IsHaveHDR)
         {
@@ -78,21 +78,21 @@ namespace JalmeRel.UtilityLayer
             // also sets the width for every data row.
             int cellCount = headerRow.LastCellNum;
             for (int j = headerRow.FirstCellNum; j < cellCount; j++)
-                dt.Columns.Add(new DataColumn(headerRow.GetCell(j).StringCellValue));
+                dt.Columns.Add(new DataColumn(IsHaveHDR ? headerRow.GetCell(j)?.StringCellValue : null));
 
            // Empty rows are skipped, so the DataTable can have fewer rows than the sheet.
-           for (int i = (sheet.FirstRowNum + 1); i <= sheet.LastRowNum; i++)
+           for (int i = (sheet.FirstRowNum + (IsHaveHDR ? 1 : 0)); i <= sheet.LastRowNum; i++)
             {
                 IRow row = sheet.GetRow(i);
                 if (row == null) continue;
                 DataRow dr = dt.NewRow();
-                for (int j = row.FirstCellNum; j < cellCount; j++)
+                for (int j = headerRow.FirstCellNum; j < cellCount; j++)
                     if (row.GetCell(j) != null)
                     {
                         ICell cell = row.GetCell(j);
-                        // dr[j] uses the cell position as the column position. This only matches
-                        // when the header starts at column 0.
-                        dr[j] = GetCellValue(cell);
+                        // The columns start at the header's first cell, so the position is
+                        // counted from there.
+                        dr[j - headerRow.FirstCellNum] = GetCellValue(cell);
                     }
                 dt.Rows.Add(dr);
             }
@@ -149,11 +149,10 @@ namespace JalmeRel.UtilityLayer
         private string[] GetRowStrings(ISheet sheet, int rownum)
         {
             IRow row = sheet.GetRow(rownum);
-            // Row.Cells holds only the cells that exist, so a blank cell in between moves later
-            // values into earlier slots.
-            string[] SS = new string[row.Cells.Count];
-            for(int i = 0; i < row.Cells.Count; i++)
-                SS[i] = ParentSys.ToString(GetCellValue(row.Cells[i]), "");
+            // Each cell stays at its own position; a missing cell in between gives "".
+            string[] SS = new string[Math.Max((int)row.LastCellNum, 0)];
+            for(int i = 0; i < SS.Length; i++)
+                SS[i] = row.GetCell(i) == null ? "" : ParentSys.ToString(GetCellValue(row.GetCell(i)), "");
             return SS;
         }
         /// <summary>
@@ -199,7 +198,8 @@ namespace JalmeRel.UtilityLayer
             {
                 if (cell.CellType != CellType.Blank)
                 {
-                    switch (cell.CellType)
+                    // A formula cell gives the value it last computed.
+                    switch (cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType)
                     {
                         case CellType.Numeric: // Number
                             if (DateUtil.IsCellDateFormatted(cell)) 
@@ -214,9 +214,6 @@ namespace JalmeRel.UtilityLayer
                         case CellType.Boolean: // Boolean
                             Value = cell.BooleanCellValue;
                             break;
-                        case CellType.Formula:
-                            Value = cell.CellFormula;
-                            break; 
                         default:
                             Value = cell.StringCellValue;
                             break;
@@ -229,8 +226,6 @@ namespace JalmeRel.UtilityLayer
         #endregion
         public void Dispose()
         {
-            // Dropping the reference does not close the FileStream that was opened in the
-            // constructor.
             workbook = null;
             GC.Collect();
         }

@@ -39,6 +39,11 @@ namespace JalmeRel.UtilityLayer
         /// 粗體
         /// </summary>
         private ICellStyle BoldweightStyle = null;
+
+        /// <summary>
+        /// 自動換行
+        /// </summary>
+        private ICellStyle WrapTextStyle = null;
         
         public utilExcelReport()
         {
@@ -50,7 +55,7 @@ namespace JalmeRel.UtilityLayer
         {
             // The sample file is read fully and then closed; later saves never overwrite it unless
             // the same path is given.
-            using (FileStream SampleStream = new FileStream(SamplePath, FileMode.Open))
+            using (FileStream SampleStream = new FileStream(SamplePath, FileMode.Open, FileAccess.Read))
                 workbook = new HSSFWorkbook(SampleStream);
             Init();
         }
@@ -70,6 +75,9 @@ namespace JalmeRel.UtilityLayer
             BoxBorderStyle.BorderBottom = BorderStyle.Thin;
             BoxBorderStyle.BorderLeft = BorderStyle.Thin;
             BoxBorderStyle.BorderRight = BorderStyle.Thin;
+
+            WrapTextStyle = workbook.CreateCellStyle();
+            WrapTextStyle.WrapText = true;
         }
 
         #region 支援類別
@@ -210,8 +218,8 @@ namespace JalmeRel.UtilityLayer
             /// </summary>
             public string GetCellValue()
             {
-                // A numeric, boolean or date cell throws here instead of converting its value.
-                return this.BaseCell.StringCellValue;
+                // Numeric, boolean and date cells give their text as Excel shows it.
+                return new DataFormatter().FormatCellValue(this.BaseCell);
             }
         }
         #endregion
@@ -274,25 +282,23 @@ namespace JalmeRel.UtilityLayer
         /// <param name="table">DataTable</param>
         public void WriteExcelTable(MySheet sheet, DataTable table)
         {
+            // The header row is written even when the table has no rows.
+            for (int ColumnCount = 0; ColumnCount < table.Columns.Count; ColumnCount++)
+                //填入表格欄位
+                sheet.GetCell(0, ColumnCount).SetCellValue(table.Columns[ColumnCount].ColumnName);
             for (int RowCount = 0; RowCount < table.Rows.Count; RowCount++)
             {
                 for (int ColumnCount = 0; ColumnCount < table.Columns.Count; ColumnCount++)
                 {
-                    // The header row is written only while the first data row is processed, so an
-                    // empty table produces no headers at all.
-                    if (RowCount == 0)
-                    {
-                        //填入表格欄位
-                        sheet.AutoSizeColumn((short)ColumnCount);
-                        sheet.GetCell(0, ColumnCount).SetCellValue(table.Columns[ColumnCount].ColumnName);
-                    }
-
                     DataRow MyRow = table.Rows[RowCount];
                     // Data starts at row 1 because row 0 holds the column names; DBNull and null
                     // become "".
                     sheet.GetCell(RowCount + 1, ColumnCount).SetCellValue(ParentSys.ToString(MyRow[ColumnCount], ""));
                 }
             }
+            // The widths are fitted once the header and data are in.
+            for (int ColumnCount = 0; ColumnCount < table.Columns.Count; ColumnCount++)
+                sheet.AutoSizeColumn((short)ColumnCount);
         }
 
         /// <summary>
@@ -319,10 +325,10 @@ namespace JalmeRel.UtilityLayer
         /// <param name="cell">cell物件</param>
         public void SetWrapTextStyle(MyCell cell)
         {
-            // Cells without their own style share the workbook default; a new style is created so
-            // only this cell wraps.
-            if (cell.BaseCell.CellStyle == null)
-                cell.BaseCell.CellStyle = workbook.CreateCellStyle();
+            // Cells without their own style share the workbook default (XF 15 in an .xls); they take
+            // the wrap style instead, so the default is left as it is.
+            if (cell.BaseCell.CellStyle.Index == 15)
+                cell.BaseCell.CellStyle = WrapTextStyle;
             // If the cell uses BoxBorderStyle or BoldweightStyle, this turns on wrapping for every
             // cell that shares that style.
             cell.BaseCell.CellStyle.WrapText = true;
@@ -343,11 +349,9 @@ namespace JalmeRel.UtilityLayer
         /// <param name="FilePath">檔案路徑</param>
         public void SaveAs(string FilePath)
         {
-            // FileMode.Create overwrites an existing file; if Write throws, the stream is left
-            // open.
-            FileStream MyFileStream = new FileStream(FilePath, FileMode.Create);
-            workbook.Write(MyFileStream);
-            MyFileStream.Close();
+            // FileMode.Create overwrites an existing file; the stream is closed even if Write throws.
+            using (FileStream MyFileStream = new FileStream(FilePath, FileMode.Create))
+                workbook.Write(MyFileStream);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace JalmeRel.UtilityLayer
     {
 
         private XSSFWorkbook workbook = null;
-        private ICellStyle BoxBorderStyle = null, BoldweightStyle = null;
+        private ICellStyle BoxBorderStyle = null, BoldweightStyle = null, WrapTextStyle = null;
 
         public void Dispose()
         {
@@ -46,9 +46,8 @@ namespace JalmeRel.UtilityLayer
         /// <param name="SamplePath">範本的位置</param>
         public utilExcelReportX(string SamplePath)
         {
-            // The FileStream is never closed here, so the template file stays open for as long as
-            // this object is reachable.
-            workbook = new XSSFWorkbook(new FileStream(SamplePath, FileMode.Open));
+            // The template is only read; NPOI closes the stream once it has read the workbook.
+            workbook = new XSSFWorkbook(new FileStream(SamplePath, FileMode.Open, FileAccess.Read));
             Init();
         }
 
@@ -73,6 +72,10 @@ namespace JalmeRel.UtilityLayer
             BoxBorderStyle.BorderBottom = BorderStyle.Thin;
             BoxBorderStyle.BorderLeft = BorderStyle.Thin;
             BoxBorderStyle.BorderRight = BorderStyle.Thin;
+
+            //自動換行的
+            WrapTextStyle = workbook.CreateCellStyle();
+            WrapTextStyle.WrapText = true;
         }
 
         #endregion
@@ -186,9 +189,8 @@ namespace JalmeRel.UtilityLayer
 
             public string GetCellValue()
             {
-                // This only works for string cells; numeric, boolean or date cells are not
-                // converted to text here.
-                return BaseCell.StringCellValue;
+                // Numeric, boolean and date cells give their text as Excel shows it.
+                return new DataFormatter().FormatCellValue(BaseCell);
             }
             #endregion
 
@@ -257,19 +259,13 @@ namespace JalmeRel.UtilityLayer
         /// <param name="table">要寫入的資料表</param>
         public void WriteExcelTable(MySheet sheet, DataTable table)
         {
-            // Writes a header row at row 0 and data from row 1 on. An empty table writes nothing,
-            // not even headers.
+            // Writes a header row at row 0, even for an empty table, and data from row 1 on.
+            for (int j = 0; j < table.Columns.Count; j++)
+                sheet.GetCell(0, j).SetCellValue(table.Columns[j].ColumnName);
             for (int i = 0; i < table.Rows.Count; i++)
             {
                 for (int j = 0; j < table.Columns.Count; j++)
                 {
-                    if (i == 0)
-                    {
-                        // This runs before any data is in the column, so the width fits at most
-                        // the header cells already written.
-                        sheet.AutoSizeColumn((short)j);
-                        sheet.GetCell(0, j).SetCellValue(table.Columns[j].ColumnName);
-                    }
                     DataRow row = table.Rows[i];
 
                     // Each value is turned into a string with an empty fallback, so numbers and
@@ -277,6 +273,9 @@ namespace JalmeRel.UtilityLayer
                     sheet.GetCell(i + 1, j).SetCellValue(ParentSys.ToString(row[j], ""));
                 }
             }
+            // The widths are fitted once the header and data are in.
+            for (int j = 0; j < table.Columns.Count; j++)
+                sheet.AutoSizeColumn((short)j);
         }
 
         /// <summary>
@@ -301,9 +300,10 @@ namespace JalmeRel.UtilityLayer
         /// </summary>
         public void SetWrapTextStyle(MyCell cell)
         {
-            // Wrap is set on the cell's current style. If that style is shared, such as the bold
-            // or border style, every cell using it wraps as well.
-            if (cell.BaseCell.CellStyle == null) cell.BaseCell.CellStyle = workbook.CreateCellStyle();
+            // A cell with the workbook's default style (index 0) takes the wrap style, so the default
+            // is left as it is. If the style is shared, such as the bold or border style, every
+            // cell using it wraps as well.
+            if (cell.BaseCell.CellStyle.Index == 0) cell.BaseCell.CellStyle = WrapTextStyle;
             cell.BaseCell.CellStyle.WrapText = true;
         }
 
@@ -320,10 +320,9 @@ namespace JalmeRel.UtilityLayer
         /// </summary>
         public void SaveAs(string FilePath)
         {
-            // The stream is not inside using, so if Write throws the file handle stays open.
-            FileStream output = new FileStream(FilePath, FileMode.Create);
-            workbook.Write(output);
-            output.Close();
+            // The stream is closed even if Write throws.
+            using (FileStream output = new FileStream(FilePath, FileMode.Create))
+                workbook.Write(output);
         }
         #endregion   
     }

@@ -36,14 +36,30 @@ namespace JalmeRel.Tests
                 utilExcelReport.MyCell Cell = Notes.GetCell(1, 2);
                 Cell.SetCellValue("a\nb");
                 Report.SetBoldweightFont(Cell);
+                Notes.GetCell(1, 1).SetCellValue("c\nd");
+                Assert.Equal(new[] { "12.5", "TRUE" }, new[] { Notes.GetCell(0, 0).GetCellValue(), Notes.GetCell(0, 2).GetCellValue() });
                 Assert.Null(Report.GetSheet("Missing"));
+                // A header from the second column with a gap, a blank data cell and a formula.
+                utilExcelReport.MySheet Offset = Report.CreateSheet("Offset");
+                Offset.GetCell(0, 1).SetCellValue("A");
+                Offset.GetCell(0, 3).SetCellValue("C");
+                Offset.GetCell(1, 1).SetCellValue("x");
+                Offset.GetCell(1, 3).BaseCell.SetCellFormula("6*2+0.5");
+                Offset.GetCell(1, 3).SetCellValue(12.5);
                 Report.SaveAs(FilePath);
             }
-            using (utilExcelReader Reader = utilExcelReader.Open(FilePath))
+            utilExcelReader Reader;
+            // Opened while another program reads the file.
+            using (new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Reader = utilExcelReader.Open(FilePath);
+            using (Reader)
             {
-                Assert.Equal(new[] { "Menu", "Empty", "Notes" }, Reader.SheetNames);
+                Assert.Equal(new[] { "Menu", "Empty", "Notes", "Offset" }, Reader.SheetNames);
                 DataTable dt = Reader.ReadExcelAsTable("Menu", true);
                 Assert.Equal(new object[] { "1", "鐵板麵", "2", "" }, new[] { dt.Rows[0][0], dt.Rows[0][1], dt.Rows[1][0], dt.Rows[1][1] });
+                Assert.Equal(new object[] { "Id", "Name" }, Reader.ReadExcelAsTable("Menu", false).Rows[0].ItemArray);
+                Assert.Equal(new object[] { "x", DBNull.Value, "12.5" }, Reader.ReadExcelAsTable("Offset", true).Rows[0].ItemArray);
+                Assert.Equal(new[] { "", "x", "", "12.5" }, Reader.GetRowStrings("Offset", 1));
                 Assert.Equal(3, Reader.GetRowCount(0));
                 Assert.Equal(new[] { "Id", "Name" }, Reader.GetRowStrings("Menu", 0));
                 Assert.Equal("a\nb", Reader.GetCellString(2, 1, 2));
@@ -52,6 +68,13 @@ namespace JalmeRel.Tests
                 Assert.Equal(1, Reader.GetRowCount("Empty"));
                 Assert.Throws<NullReferenceException>(() => Reader.ReadExcelAsTable("Missing", true));
             }
+            // The saved file as a sample, while another program reads it.
+            using (new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (utilExcelReport Sample = new utilExcelReport(FilePath))
+                Assert.Equal("12.5", Sample.GetSheet("Notes").GetCell(0, 0).GetCellValue());
+            NPOI.SS.UserModel.ISheet Saved = new NPOI.HSSF.UserModel.HSSFWorkbook(File.OpenRead(FilePath)).GetSheet("Notes");
+            Assert.Equal((false, true), (Saved.GetRow(0).GetCell(0).CellStyle.WrapText, Saved.GetRow(1).GetCell(1).CellStyle.WrapText));
+            Assert.NotEqual(Saved.Workbook.GetSheet("Menu").GetColumnWidth(0), Saved.Workbook.GetSheet("Menu").GetColumnWidth(1));
         }
 
         [Fact]
@@ -63,22 +86,32 @@ namespace JalmeRel.Tests
                 utilExcelReportX.MySheet Sheet = Report.CreateSheet("Prices");
                 Sheet.GetCell(0, 0).SetCellValue("Price");
                 Sheet.GetCell(0, 1).SetCellValue("Open");
+                Sheet.GetCell(1, 0).BaseCell.SetCellFormula("25/2");
                 Sheet.GetCell(1, 0).SetCellValue(12.5);
                 Sheet.GetCell(1, 1).SetCellValue(true);
                 Sheet.GetCell(1, 2).SetCellValue(new DateTime(2024, 1, 1));
                 Report.SetCellBorder(Sheet.GetCell(1, 0));
                 Report.WriteExcelTable("Menu", Menu());
+                Report.CreateSheet("Offset").GetCell(0, 1).SetCellValue("A");
+                Report.GetSheet("Offset").GetCell(1, 1).SetCellValue("x");
                 Report.SaveAs(FilePath);
             }
-            using (utilExcelReaderX Reader = utilExcelReaderX.Open(FilePath))
+            utilExcelReaderX Reader;
+            using (new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Reader = utilExcelReaderX.Open(FilePath);
+            using (Reader)
             {
                 DataTable Prices = Reader.ReadExcelAsTable(0, true);
                 Assert.Equal(new object[] { "12.5", "True" }, Prices.Rows[0].ItemArray);
+                Assert.Equal("Price", Reader.ReadExcelAsTable(0, false).Rows[0][0]);
+                Assert.Equal("x", Reader.ReadExcelAsTable("Offset", true).Rows[0][0]);
                 Assert.Equal("鐵板麵", Reader.GetCellString("Menu", 1, 1));
                 Assert.Equal(new[] { "12.5", "True", "45292" }, Reader.GetRowStrings("Prices", 1));
                 Assert.Equal("True", Reader.GetCellString(0, 1, 1));
-                Assert.Equal(2, Reader.SheetCount);
+                Assert.Equal(3, Reader.SheetCount);
             }
+            NPOI.SS.UserModel.ISheet Saved = new NPOI.XSSF.UserModel.XSSFWorkbook(File.OpenRead(FilePath)).GetSheet("Menu");
+            Assert.NotEqual(Saved.GetColumnWidth(0), Saved.GetColumnWidth(1));
         }
 
         [Fact]
@@ -117,8 +150,12 @@ namespace JalmeRel.Tests
         {
             string FilePath = NewPath("menu.csv");
             using (utilCSVReport Csv = new utilCSVReport(FilePath))
-                Csv.ExportTable(Menu());
-            Assert.Equal(new[] { "Id,Name", "1,鐵板麵", "2," }, File.ReadAllLines(FilePath));
+            {
+                DataTable Table = Menu();
+                Table.Rows.Add(3, "Rice, \"fried\"");
+                Csv.ExportTable(Table);
+            }
+            Assert.Equal(new[] { "Id,Name", "1,鐵板麵", "2,", "3,\"Rice, \"\"fried\"\"\"" }, File.ReadAllLines(FilePath));
         }
     }
 }

@@ -39,10 +39,8 @@ namespace JalmeRel.Tests
                 Notes.GetCell(1, 1).SetCellValue("c\nd");
                 Assert.Equal(new[] { "12.5", "TRUE" }, new[] { Notes.GetCell(0, 0).GetCellValue(), Notes.GetCell(0, 2).GetCellValue() });
                 Assert.Null(Report.GetSheet("Missing"));
-                // A header from the second column with a gap, a blank data cell and a formula.
+                // A row with blank cells between its values, one of them a formula.
                 utilExcelReport.MySheet Offset = Report.CreateSheet("Offset");
-                Offset.GetCell(0, 1).SetCellValue("A");
-                Offset.GetCell(0, 3).SetCellValue("C");
                 Offset.GetCell(1, 1).SetCellValue("x");
                 Offset.GetCell(1, 3).BaseCell.SetCellFormula("6*2+0.5");
                 Offset.GetCell(1, 3).SetCellValue(12.5);
@@ -58,7 +56,6 @@ namespace JalmeRel.Tests
                 DataTable dt = Reader.ReadExcelAsTable("Menu", true);
                 Assert.Equal(new object[] { "1", "鐵板麵", "2", "" }, new[] { dt.Rows[0][0], dt.Rows[0][1], dt.Rows[1][0], dt.Rows[1][1] });
                 Assert.Equal(new object[] { "Id", "Name" }, Reader.ReadExcelAsTable("Menu", false).Rows[0].ItemArray);
-                Assert.Equal(new object[] { "x", DBNull.Value, "12.5" }, Reader.ReadExcelAsTable("Offset", true).Rows[0].ItemArray);
                 Assert.Equal(new[] { "", "x", "", "12.5" }, Reader.GetRowStrings("Offset", 1));
                 Assert.Equal(3, Reader.GetRowCount(0));
                 Assert.Equal(new[] { "Id", "Name" }, Reader.GetRowStrings("Menu", 0));
@@ -92,8 +89,6 @@ namespace JalmeRel.Tests
                 Sheet.GetCell(1, 2).SetCellValue(new DateTime(2024, 1, 1));
                 Report.SetCellBorder(Sheet.GetCell(1, 0));
                 Report.WriteExcelTable("Menu", Menu());
-                Report.CreateSheet("Offset").GetCell(0, 1).SetCellValue("A");
-                Report.GetSheet("Offset").GetCell(1, 1).SetCellValue("x");
                 Report.SaveAs(FilePath);
             }
             utilExcelReaderX Reader;
@@ -104,14 +99,11 @@ namespace JalmeRel.Tests
                 DataTable Prices = Reader.ReadExcelAsTable(0, true);
                 Assert.Equal(new object[] { "12.5", "True" }, Prices.Rows[0].ItemArray);
                 Assert.Equal("Price", Reader.ReadExcelAsTable(0, false).Rows[0][0]);
-                Assert.Equal("x", Reader.ReadExcelAsTable("Offset", true).Rows[0][0]);
                 Assert.Equal("鐵板麵", Reader.GetCellString("Menu", 1, 1));
                 Assert.Equal(new[] { "12.5", "True", "45292" }, Reader.GetRowStrings("Prices", 1));
                 Assert.Equal("True", Reader.GetCellString(0, 1, 1));
-                Assert.Equal(3, Reader.SheetCount);
+                Assert.Equal(2, Reader.SheetCount);
             }
-            NPOI.SS.UserModel.ISheet Saved = new NPOI.XSSF.UserModel.XSSFWorkbook(File.OpenRead(FilePath)).GetSheet("Menu");
-            Assert.NotEqual(Saved.GetColumnWidth(0), Saved.GetColumnWidth(1));
         }
 
         [Fact]

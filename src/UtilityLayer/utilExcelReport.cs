@@ -75,9 +75,6 @@ namespace JalmeRel.UtilityLayer
             BoxBorderStyle.BorderBottom = BorderStyle.Thin;
             BoxBorderStyle.BorderLeft = BorderStyle.Thin;
             BoxBorderStyle.BorderRight = BorderStyle.Thin;
-
-            WrapTextStyle = workbook.CreateCellStyle();
-            WrapTextStyle.WrapText = true;
         }
 
         #region 支援類別
@@ -326,9 +323,9 @@ namespace JalmeRel.UtilityLayer
         public void SetWrapTextStyle(MyCell cell)
         {
             // Cells without their own style share the workbook default (XF 15 in an .xls); they take
-            // the wrap style instead, so the default is left as it is.
+            // one wrap style, made on first use, so the default is left as it is.
             if (cell.BaseCell.CellStyle.Index == 15)
-                cell.BaseCell.CellStyle = WrapTextStyle;
+                cell.BaseCell.CellStyle = WrapTextStyle ?? (WrapTextStyle = workbook.CreateCellStyle());
             // If the cell uses BoxBorderStyle or BoldweightStyle, this turns on wrapping for every
             // cell that shares that style.
             cell.BaseCell.CellStyle.WrapText = true;

@@ -72,10 +72,6 @@ namespace JalmeRel.UtilityLayer
             BoxBorderStyle.BorderBottom = BorderStyle.Thin;
             BoxBorderStyle.BorderLeft = BorderStyle.Thin;
             BoxBorderStyle.BorderRight = BorderStyle.Thin;
-
-            //自動換行的
-            WrapTextStyle = workbook.CreateCellStyle();
-            WrapTextStyle.WrapText = true;
         }
 
         #endregion
@@ -300,10 +296,10 @@ namespace JalmeRel.UtilityLayer
         /// </summary>
         public void SetWrapTextStyle(MyCell cell)
         {
-            // A cell with the workbook's default style (index 0) takes the wrap style, so the default
-            // is left as it is. If the style is shared, such as the bold or border style, every
-            // cell using it wraps as well.
-            if (cell.BaseCell.CellStyle.Index == 0) cell.BaseCell.CellStyle = WrapTextStyle;
+            // A cell with the workbook's default style (index 0) takes one wrap style, made on first
+            // use, so the default is left as it is. If the style is shared, such as the bold or
+            // border style, every cell using it wraps as well.
+            if (cell.BaseCell.CellStyle.Index == 0) cell.BaseCell.CellStyle = WrapTextStyle ?? (WrapTextStyle = workbook.CreateCellStyle());
             cell.BaseCell.CellStyle.WrapText = true;
         }
 

@@ -385,7 +385,7 @@ namespace JalmeRel {
         /// failure, while a NULL first column comes back as DBNull.Value.
         /// </summary>
         public object ExecuteScalar() {
-            object dt = null;
+            object result = null;
             try {
                 OpenConnection();
 
@@ -393,12 +393,12 @@ namespace JalmeRel {
                     dbCommand.Transaction = dbTransaction;
 
                 dbCommand.CommandText = SelectText;
-                dt = dbCommand.ExecuteScalar();
+                result = dbCommand.ExecuteScalar();
             } catch (Exception e) {
-                dt = null;
+                result = null;
                 utilLogs.WriterMessage("IDataBase", "ExecuteScalar _# SQL : " + dbCommand.CommandText + "->" + e.Message.ToString());
             }
-            return dt;
+            return result;
         }
 
         #endregion
@@ -409,7 +409,7 @@ namespace JalmeRel {
             // int.MinValue is never returned. Success assigns the provider's count, a DbException
             // assigns -1, and any other exception propagates. Providers also return -1 for
             // statements that affect no rows, so -1 alone does not mean failure.
-            int j = int.MinValue;
+            int count = int.MinValue;
             try {
                 OpenConnection();
 
@@ -418,13 +418,13 @@ namespace JalmeRel {
 
                 // Update statements run from UpDateText, not SelectText.
                 dbCommand.CommandText = UpDateText;
-                j = dbCommand.ExecuteNonQuery();
+                count = dbCommand.ExecuteNonQuery();
             } catch (DbException e) {
-                j = -1;
+                count = -1;
 
                 utilLogs.WriterMessage("IDataBase", "ExecuteNonQuery _# SQL : " + dbCommand.CommandText + "->" + e.Message.ToString());
             }
-            return j;
+            return count;
         }
 
         /// <summary>
@@ -490,8 +490,8 @@ namespace JalmeRel {
             // Unspecified. Null or unparsable values become DateTime.MinValue, so pass
             // DBNull.Value for a database NULL.
             if (dbType == DbType.DateTime && (Value != DBNull.Value)) {
-                DateTime defal = ParentSys.ToDateTime(Value);
-                Value = new DateTime(defal.Year, defal.Month, defal.Day, defal.Hour, defal.Minute, defal.Second);
+                DateTime date = ParentSys.ToDateTime(Value);
+                Value = new DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second);
             }
             par.Value = Value;
             return par;
@@ -529,18 +529,18 @@ namespace JalmeRel {
             // Purely textual. A name is replaced only when followed by ")", "," or a space, or
             // when it ends the text. null and DBNull become null; every other value, numbers
             // included, becomes a quoted literal with quotes doubled: O'Neil becomes 'O''Neil'.
-            string strpar = CommandText;
-            foreach (IDataParameter j in dbParameters) {
-                string temp = "null";
-                if (j.Value != null && j.Value != DBNull.Value)
-                    temp = "'" + ParentSys.ToString(j.Value).Replace("'", "''") + "'";
-                strpar = strpar.Replace(j.ParameterName + ")", temp + ")");
-                strpar = strpar.Replace(j.ParameterName + ",", temp + ",");
-                strpar = strpar.Replace(j.ParameterName + " ", temp + " ");
-                if (strpar.EndsWith(j.ParameterName))
-                    strpar = strpar.Substring(0, strpar.Length - j.ParameterName.Length) + temp;
+            string text = CommandText;
+            foreach (IDataParameter param in dbParameters) {
+                string literal = "null";
+                if (param.Value != null && param.Value != DBNull.Value)
+                    literal = "'" + ParentSys.ToString(param.Value).Replace("'", "''") + "'";
+                text = text.Replace(param.ParameterName + ")", literal + ")");
+                text = text.Replace(param.ParameterName + ",", literal + ",");
+                text = text.Replace(param.ParameterName + " ", literal + " ");
+                if (text.EndsWith(param.ParameterName))
+                    text = text.Substring(0, text.Length - param.ParameterName.Length) + literal;
             }
-            return strpar;
+            return text;
         }
 
         public bool TransactionIsOpen {

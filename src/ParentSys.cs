@@ -67,10 +67,10 @@ namespace JalmeRel {
                 if (Value == null || Convert.IsDBNull(Value))
                     return Default;
 
-                DateTimeOffset defaRtn = Default;
+                DateTimeOffset Parsed = Default;
                 // TryParse handles bad text. The catch only covers a throwing ToString.
-                if (DateTimeOffset.TryParse(Value.ToString(), out defaRtn))
-                    return defaRtn;
+                if (DateTimeOffset.TryParse(Value.ToString(), out Parsed))
+                    return Parsed;
                 else
                     return Default;
             } catch { return Default; }
@@ -81,10 +81,10 @@ namespace JalmeRel {
                 if (Value == null || Convert.IsDBNull(Value))
                     return Default;
 
-                DateTimeOffset defaRtn = DateTimeOffset.MinValue;
+                DateTimeOffset Parsed = DateTimeOffset.MinValue;
 
-                if (DateTimeOffset.TryParse(Value.ToString(), out defaRtn)) {
-                    return defaRtn;
+                if (DateTimeOffset.TryParse(Value.ToString(), out Parsed)) {
+                    return Parsed;
                 }
                 // Returns Default, which may itself be null, when parsing fails.
                 return Default;

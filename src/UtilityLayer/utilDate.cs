@@ -31,8 +31,8 @@ namespace JalmeRel.UtilityLayer
 		/// <returns></returns>
 		public static DateTime GetWeekBeginDate(int year, int week)
 		{
-			DateTime datTime0 = new DateTime(year, 1, 1);
-			return datTime0.AddDays(((week - 1) * 7) - (int)datTime0.DayOfWeek);
+			DateTime YearStart = new DateTime(year, 1, 1);
+			return YearStart.AddDays(((week - 1) * 7) - (int)YearStart.DayOfWeek);
 		}
 
 		/// <summary>
@@ -42,8 +42,8 @@ namespace JalmeRel.UtilityLayer
 		/// <returns></returns>
 		public static DateTime GetWeekEndDate(int year, int week)
 		{
-			DateTime datTime0 = new DateTime(year, 1, 1);
-			return datTime0.AddDays((week * 7) - (int)datTime0.DayOfWeek - 1);
+			DateTime YearStart = new DateTime(year, 1, 1);
+			return YearStart.AddDays((week * 7) - (int)YearStart.DayOfWeek - 1);
 		}
 
 		/// <summary>

@@ -214,10 +214,10 @@ namespace JalmeRel.UtilityLayer
         {
             // The height is rounded up to whole bands, so a height of 50 prints 3 bands; the rows
             // past the image count as white.
-            int nbmpHight = (bmp.Height + 23) / 24;
-            int bmpDataLength = bmp.Width * nbmpHight * 3;
+            int bandCount = (bmp.Height + 23) / 24;
+            int bmpDataLength = bmp.Width * bandCount * 3;
             // Each band has 3 bytes a column, and its 5-byte header and line feed.
-            byte[] data = new byte[bmpDataLength + (nbmpHight * 6) + 3];
+            byte[] data = new byte[bmpDataLength + (bandCount * 6) + 3];
             int i, j, k;
             int index = 0;
             // Sets the line spacing to 0 first, so the bands print one against the next with no
@@ -225,7 +225,7 @@ namespace JalmeRel.UtilityLayer
             data[index++] = 0x1B;
             data[index++] = 0x33;
             data[index++] = 0x00;
-            for (i = 0; i < nbmpHight; i++)
+            for (i = 0; i < bandCount; i++)
             {
                 data[index++] = 0x1B;
                 data[index++] = 0x2A;

@@ -9,7 +9,7 @@ namespace JalmeRel.UtilityLayer
     /// </summary>
     public class utilExcelControl : IDisposable
     {
-        private Microsoft.Office.Interop.Excel.Application ep;
+        private Microsoft.Office.Interop.Excel.Application ExcelApp;
         private Microsoft.Office.Interop.Excel.Workbook wBook;
         private Microsoft.Office.Interop.Excel.Worksheet wSheet;
         private Microsoft.Office.Interop.Excel.Range wRange;
@@ -23,24 +23,24 @@ namespace JalmeRel.UtilityLayer
             return new utilExcelControl(ExcelFilePath);
         }
         string FilePath = null;
-        object oo = System.Type.Missing;
+        object Missing = System.Type.Missing;
         internal utilExcelControl(string FilePath)
         {
             this.FilePath = FilePath;
-            ep = new Microsoft.Office.Interop.Excel.Application();
-            ep.Visible = false;
+            ExcelApp = new Microsoft.Office.Interop.Excel.Application();
+            ExcelApp.Visible = false;
             if (this.FilePath != null)
             {
                 // Only the file path is given; every other optional argument is passed as
                 // Type.Missing.
-                wBook = ep.Workbooks.Open(this.FilePath, oo, oo, oo, oo, oo, oo, oo, oo, oo, oo, oo, oo, System.Type.Missing, System.Type.Missing);
+                wBook = ExcelApp.Workbooks.Open(this.FilePath, Missing, Missing, Missing, Missing, Missing, Missing, Missing, Missing, Missing, Missing, Missing, Missing, System.Type.Missing, System.Type.Missing);
                 wSheet = (Microsoft.Office.Interop.Excel.Worksheet)wBook.Worksheets.get_Item(1);
             }
             else
             {
                 // Creates a workbook with a single sheet, so item 1 always exists. Interop
                 // collections start at 1.
-                wBook = ep.Workbooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
+                wBook = ExcelApp.Workbooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
                 wSheet = (Microsoft.Office.Interop.Excel.Worksheet)wBook.Worksheets.get_Item(1);
                 wSheet.Name = "Sheet1";
             }
@@ -48,19 +48,19 @@ namespace JalmeRel.UtilityLayer
 
         public string[] GetSheetNames()
         {
-            string[] ss = null;
+            string[] Names = null;
             if (wBook != null)
             {
-                ss = new string[wBook.Worksheets.Count];
+                Names = new string[wBook.Worksheets.Count];
                 for (int i = 0; i < wBook.Worksheets.Count; i++)
-                    ss[i] = ((Microsoft.Office.Interop.Excel.Worksheet)wBook.Worksheets[i + 1]).Name;
+                    Names[i] = ((Microsoft.Office.Interop.Excel.Worksheet)wBook.Worksheets[i + 1]).Name;
             }
-            return ss;
+            return Names;
         }
 
         public void WriteToSheet(string SheetName, DataTable WriteTable, bool ChangeHeaderText, int StartRowIndex, int StartColumnIndex)
         {
-            wSheet = GetSheetName(SheetName);
+            wSheet = GetSheet(SheetName);
             if (wSheet == null) wSheet = CreateSheet(SheetName);
             // Header names go in the row above StartRowIndex, so they are written only when a row
             // above it exists. Interop row numbers start at 1.
@@ -68,14 +68,14 @@ namespace JalmeRel.UtilityLayer
             {
                 for (int j = 0; j < WriteTable.Columns.Count; j++)
                 {
-                    string oTxt = WriteTable.Columns[j].ColumnName;
+                    string HeaderText = WriteTable.Columns[j].ColumnName;
                     wRange = wSheet.Cells[StartRowIndex - 1, StartColumnIndex + j];
-                    string aTxt = wSheet.Cells[StartRowIndex - 1, StartColumnIndex + j].Text.ToString(); 
+                    string CellText = wSheet.Cells[StartRowIndex - 1, StartColumnIndex + j].Text.ToString(); 
                     // An existing header that differs is kept unless ChangeHeaderText is true. An
                     // empty cell always gets the header.
-                    if (aTxt != oTxt)
-                        if (ChangeHeaderText || aTxt == "") 
-                            wSheet.Cells[StartRowIndex - 1, StartColumnIndex + j] = oTxt;
+                    if (CellText != HeaderText)
+                        if (ChangeHeaderText || CellText == "") 
+                            wSheet.Cells[StartRowIndex - 1, StartColumnIndex + j] = HeaderText;
                 }
             }
             for (int i = 0; i < WriteTable.Rows.Count; i++)
@@ -91,13 +91,13 @@ namespace JalmeRel.UtilityLayer
         private Microsoft.Office.Interop.Excel.Worksheet CreateSheet(string SheetName)
         {
             // Add puts the new sheet before the active sheet, not at the end.
-            Microsoft.Office.Interop.Excel.Worksheet NewS = (Microsoft.Office.Interop.Excel.Worksheet)wBook.Worksheets.Add();
-            NewS.Name = SheetName;
-            return NewS;
+            Microsoft.Office.Interop.Excel.Worksheet NewSheet = (Microsoft.Office.Interop.Excel.Worksheet)wBook.Worksheets.Add();
+            NewSheet.Name = SheetName;
+            return NewSheet;
         }
-        private Microsoft.Office.Interop.Excel.Worksheet GetSheetName(string SheetName)
+        private Microsoft.Office.Interop.Excel.Worksheet GetSheet(string SheetName)
         {
-            Microsoft.Office.Interop.Excel.Worksheet NewS = null;
+            Microsoft.Office.Interop.Excel.Worksheet Found = null;
             if (wBook != null)
             {
                 for (int i = 0; i < wBook.Worksheets.Count; i++)
@@ -105,12 +105,12 @@ namespace JalmeRel.UtilityLayer
                     Microsoft.Office.Interop.Excel.Worksheet s = (Microsoft.Office.Interop.Excel.Worksheet)wBook.Worksheets[i + 1];
                     if (s.Name == SheetName)
                     {
-                        NewS = s;
+                        Found = s;
                         break;
                     }
                 }
             }
-            return NewS;
+            return Found;
         }
 
         public void Save()
@@ -129,8 +129,8 @@ namespace JalmeRel.UtilityLayer
             NAR(wSheet);  // 释放指定的Excel对象实例
             wBook.Close(System.Type.Missing, System.Type.Missing, System.Type.Missing);	// 关闭工作薄
             NAR(wBook);   // 释放指定的Excel对象实例
-            ep.Quit();	// 关闭Excel对象
-            NAR(ep);	// 释放指定的Excel对象实例
+            ExcelApp.Quit();	// 关闭Excel对象
+            NAR(ExcelApp);	// 释放指定的Excel对象实例
             // Collects twice around the finalizers to free any COM wrappers still held by
             // references.
             GC.Collect();	// 垃圾回收

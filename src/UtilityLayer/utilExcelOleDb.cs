@@ -29,7 +29,7 @@ namespace JalmeRel.UtilityLayer
         public ExcelVersion ExcelVer { get; set; }
         public HeaderType InvolveHeader { get; set; }
 
-        string CommectionString
+        string ConnectionString
         {
             get
             {
@@ -57,7 +57,7 @@ namespace JalmeRel.UtilityLayer
             DataTable dt = new DataTable(SheetName);
             // The "$" suffix selects a whole worksheet by name.
             string query = string.Format("select * from [{0}$]", EscapeName(SheetName));
-            using (OleDbDataAdapter dataAdapter = new OleDbDataAdapter(query, this.CommectionString))
+            using (OleDbDataAdapter dataAdapter = new OleDbDataAdapter(query, this.ConnectionString))
             {
                 DataTable dtSchema = new DataTable(SheetName);
                 dataAdapter.FillSchema(dtSchema, SchemaType.Source);
@@ -74,7 +74,7 @@ namespace JalmeRel.UtilityLayer
         {
             // 若有必要做欄位的更新套用，請改以下 SQL
             string query = string.Format("select * from [{0}$]", EscapeName(SourceTable.TableName));
-            using (OleDbConnection conn = new OleDbConnection(this.CommectionString))
+            using (OleDbConnection conn = new OleDbConnection(this.ConnectionString))
             using (OleDbCommand cmdUpdate = conn.CreateCommand())
             {
                 conn.Open();
@@ -88,7 +88,7 @@ namespace JalmeRel.UtilityLayer
                 cmdUpdate.CommandText = string.Format("CREATE TABLE [{0}] ({1})", EscapeName(SourceTable.TableName), fields);
                 cmdUpdate.ExecuteNonQuery();
             }
-            using (OleDbDataAdapter dataAdapter = new OleDbDataAdapter(query, this.CommectionString))
+            using (OleDbDataAdapter dataAdapter = new OleDbDataAdapter(query, this.ConnectionString))
             {
                 dataAdapter.FillSchema(SourceTable, SchemaType.Mapped);
                 OleDbCommandBuilder cbd = new OleDbCommandBuilder(dataAdapter);

@@ -36,10 +36,10 @@ namespace JalmeRel.UtilityLayer
         {
             get
             {
-                string[] ss = new string[SheetCount];
+                string[] Names = new string[SheetCount];
                 for (int i = 0; i < SheetCount; i++)
-                    ss[i] = workbook.GetSheetName(i);
-                return ss;
+                    Names[i] = workbook.GetSheetName(i);
+                return Names;
             }
         }
         #endregion
@@ -150,10 +150,10 @@ namespace JalmeRel.UtilityLayer
         {
             IRow row = sheet.GetRow(rownum);
             // Each cell stays at its own position; a missing cell in between gives "".
-            string[] SS = new string[Math.Max((int)row.LastCellNum, 0)];
-            for(int i = 0; i < SS.Length; i++)
-                SS[i] = row.GetCell(i) == null ? "" : ParentSys.ToString(GetCellValue(row.GetCell(i)), "");
-            return SS;
+            string[] Values = new string[Math.Max((int)row.LastCellNum, 0)];
+            for(int i = 0; i < Values.Length; i++)
+                Values[i] = row.GetCell(i) == null ? "" : ParentSys.ToString(GetCellValue(row.GetCell(i)), "");
+            return Values;
         }
         /// <summary>
         /// 讀取 Cell 中之資料，統一為 String 型態。

@@ -145,9 +145,9 @@ namespace JalmeRel.UtilityLayer
                 if (i == 1)
                 {
                     // An anchor named by the file path lets the first imported page be linked to.
-                    Chunk langsetting = new Chunk(" ");
-                    langsetting.SetLocalDestination(FilePath);
-                    document.Add(langsetting);
+                    Chunk anchor = new Chunk(" ");
+                    anchor.SetLocalDestination(FilePath);
+                    document.Add(anchor);
                 }
 
                 PdfImportedPage page = writer.GetImportedPage(reader, i);
@@ -179,9 +179,9 @@ namespace JalmeRel.UtilityLayer
             // SetMargins takes left, right, top, bottom.
             document.SetMargins(marginLeft, marginRight, marginTop, marginBottom);
             document.NewPage();
-            Chunk langsetting = new Chunk(" ");
-            langsetting.SetLocalDestination("newpage");
-            document.Add(langsetting);
+            Chunk anchor = new Chunk(" ");
+            anchor.SetLocalDestination("newpage");
+            document.Add(anchor);
 
         }
 

@@ -54,8 +54,8 @@ namespace JalmeRel.UtilityLayer
         {
             // Import mode is required; PdfSharp only allows pages from a document opened for
             // import to be added to another document.
-            var SObj = PdfSharp.Pdf.IO.PdfReader.Open(FilePath, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
-            PdfPage page = document.Pages.Add(SObj.Pages[PageIndex]);
+            var source = PdfSharp.Pdf.IO.PdfReader.Open(FilePath, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+            PdfPage page = document.Pages.Add(source.Pages[PageIndex]);
             // The imported page becomes the current page, so later DrawString and DrawImage calls
             // go to it.
             return CurrentPageIndex = document.Pages.Count - 1;

@@ -5,7 +5,7 @@ namespace JalmeRel.Data.SqlBuilder
 {
     public class InteSqlBuilder : JalmeRel.ParentSys
     {
-        #region Fileld
+        #region Field
         protected IDataBase DBBase { get; set; }
         public string ParamCharacter { get; set; } = "@";
         /// <summary>

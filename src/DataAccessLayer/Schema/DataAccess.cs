@@ -107,14 +107,14 @@ namespace JalmeRel.DataAccessLayer.Schema
                     // LikeFields is empty adds no condition at all.
                     if (item.LikeFields != null && item.LikeFields.Length > 0)
                     {
-                        string[] LikeFi = new string[item.LikeFields.Length];
+                        string[] LikeConds = new string[item.LikeFields.Length];
                         string ParamName = GetParamName(item);
                         for (int i = 0; i < item.LikeFields.Length; i++)
                         {
                             string FieldName = GetFieldName(item.LikeFields[i]);
-                            LikeFi[i] = string.Format("{0} like '%'+{1}+'%'", FieldName, ParamName);
+                            LikeConds[i] = string.Format("{0} like '%'+{1}+'%'", FieldName, ParamName);
                         }
-                        SqlBuilder.AddCond(String.Join(" or ", LikeFi));
+                        SqlBuilder.AddCond(String.Join(" or ", LikeConds));
                     }
                 }
             }
@@ -317,11 +317,11 @@ namespace JalmeRel.DataAccessLayer.Schema
 
             IDataBase.ExtractFromReader ExtractFromReader = new IDataBase.ExtractFromReader(ExtractObjectFromReader);
 
-            Collection<TObject> ObjecList = (Collection<TObject>)DBBase.GetDataReader(ExtractFromReader);
+            Collection<TObject> ObjectList = (Collection<TObject>)DBBase.GetDataReader(ExtractFromReader);
 
             // Returns the first row found, or default(TObject) when there are no rows. Any further
             // rows are ignored.
-            return (ObjecList != null && ObjecList.Count > 0) ? ObjecList[0] : default(TObject);
+            return (ObjectList != null && ObjectList.Count > 0) ? ObjectList[0] : default(TObject);
         }
 
         protected virtual void AddOrderField(SelectSqlBuilder SqlBuilder) { }

@@ -109,11 +109,7 @@ namespace JalmeRel.UtilityLayer
 		/// <returns>0~ff</returns>
 		private static string PercentToByte(int AphaPercentage)
 		{
-			string ret = (int)(255 * AphaPercentage / 100) + "";
-			return new Func<string, string>((x) =>
-			{
-				return Convert.ToInt32(ret).ToString("x2");
-			}).Invoke(ret);
+			return (255 * AphaPercentage / 100).ToString("x2");
 		}
 	}
 }

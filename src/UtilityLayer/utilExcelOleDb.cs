@@ -92,7 +92,7 @@ namespace JalmeRel.UtilityLayer
             {
                 dataAdapter.FillSchema(SourceTable, SchemaType.Mapped);
                 OleDbCommandBuilder cbd = new OleDbCommandBuilder(dataAdapter);
-                OleDbCommand cmd = cbd.GetInsertCommand(true);
+                cbd.GetInsertCommand(true);
                 // The insert statements come from the select * on the same sheet. Only rows whose
                 // state is Added are inserted.
                 dataAdapter.Update(SourceTable);

@@ -64,7 +64,7 @@ namespace JalmeRel.UtilityLayer
         {
             IFont BoldweightFont = workbook.CreateFont();
             // 700 is the standard bold weight; 400 is normal.
-            BoldweightFont.Boldweight = (short)700;
+            BoldweightFont.Boldweight = (short)FontBoldWeight.Bold;
             BoldweightStyle = workbook.CreateCellStyle();
             BoldweightStyle.SetFont(BoldweightFont);
 

@@ -171,8 +171,7 @@ namespace JalmeRel.UtilityLayer
             RotateFlipType Type = RotateFlipType.RotateNoneFlipNone;
             try
             {
-                System.Drawing.Imaging.PropertyItem[] parr = img.PropertyItems;
-                foreach (System.Drawing.Imaging.PropertyItem p in parr)
+                foreach (System.Drawing.Imaging.PropertyItem p in img.PropertyItems)
                 {
                     // Tag 274 is the EXIF Orientation tag. If both tags appear, the last one read
                     // wins.
@@ -223,7 +222,7 @@ namespace JalmeRel.UtilityLayer
         public static Image RotateImage(Bitmap img, int Width, int Height)
         {
             // Rotation happens in place, so resizing img afterwards uses the rotated pixels.
-            Bitmap imga = RotateImage(img);
+            RotateImage(img);
                   
             return ResizeImage(img, Width, Height);
         }

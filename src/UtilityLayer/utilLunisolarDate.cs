@@ -52,7 +52,6 @@ namespace JalmeRel.UtilityLayer
         /// </summary>
         public string ToString()
         {
-            string rMsg = "";
             string strWeek = "";
             switch (this.Week)
             {
@@ -64,12 +63,11 @@ namespace JalmeRel.UtilityLayer
                 case DayOfWeek.Saturday: strWeek = "星期六"; break;
                 case DayOfWeek.Sunday: strWeek = "星期天"; break;
             }
-            rMsg = string.Format("{0}年{1}月{2}日 {3} | 農曆：{4} 月 {5} 日 | 現在時間：{6}:{7}",
+            return string.Format("{0}年{1}月{2}日 {3} | 農曆：{4} 月 {5} 日 | 現在時間：{6}:{7}",
                                  this.Year, this.Month, this.Day, strWeek,
                                  this.LunisolarMonth, this.LunisolarDay,
                                  this.Hour, this.Minute.ToString("00")
                                 );
-            return rMsg;
         }
     }
 }

@@ -55,7 +55,7 @@ namespace JalmeRel.UtilityLayer
             // Import mode is required; PdfSharp only allows pages from a document opened for
             // import to be added to another document.
             var source = PdfSharp.Pdf.IO.PdfReader.Open(FilePath, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
-            PdfPage page = document.Pages.Add(source.Pages[PageIndex]);
+            document.Pages.Add(source.Pages[PageIndex]);
             // The imported page becomes the current page, so later DrawString and DrawImage calls
             // go to it.
             return CurrentPageIndex = document.Pages.Count - 1;
@@ -246,11 +246,11 @@ namespace JalmeRel.UtilityLayer
                         {
                             // Example: a 200x100 image with height 50 gives width 200*50/100 =
                             // 100.
-                            width = ((double)(b.Width * height) / (double)b.Height);
+                            width = b.Width * height / b.Height;
                         }
                         else
                         {
-                            height = ((double)(b.Height * width) / (double)b.Width);
+                            height = b.Height * width / b.Width;
                         }
                         b.Dispose();
                     }
@@ -288,11 +288,11 @@ namespace JalmeRel.UtilityLayer
                         {
                             // Same aspect rule as the file overload: a 200x100 bitmap with width
                             // 40 gives height 100*40/200 = 20.
-                            width = ((double)(image.Width * height) / (double)image.Height);
+                            width = image.Width * height / image.Height;
                         }
                         else
                         {
-                            height = ((double)(image.Height * width) / (double)image.Width);
+                            height = image.Height * width / image.Width;
                         }
                     }
 

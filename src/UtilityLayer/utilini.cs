@@ -56,7 +56,7 @@ namespace JalmeRel.UtilityLayer
                 // Values longer than 254 characters are cut short, because the buffer size
                 // includes the ending null.
                 StringBuilder temp = new StringBuilder(255);
-                int i = GetPrivateProfileString(Section, Key, defValue, temp, 255, this.IniPath);
+                GetPrivateProfileString(Section, Key, defValue, temp, 255, this.IniPath);
                 return temp.ToString();
             }
             catch (Exception)

@@ -108,7 +108,8 @@ namespace JalmeRel.DbMaintain
         {
             DBBase.UpDateText = string.Format("alter table {0} drop column {1}", TableName, ColumnName);
             DBBase.ExecuteNonQuery();
-            return DBBase.IsTableExist(TableName) && GetSchemaColumn(TableName, ColumnName) == null;
+            DataTable Schema = GetTableSchema(TableName);
+            return Schema != null && !Schema.Columns.Contains(ColumnName);
         }
 
         /// <summary>

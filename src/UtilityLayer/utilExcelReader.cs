@@ -177,7 +177,7 @@ namespace JalmeRel.UtilityLayer
         {
             IRow row = sheet.GetRow(rownum);
             ICell cell = row.GetCell(cellnum);
-            return cell.CellType == CellType.Blank ? "" : ParentSys.ToString(GetCellValue(cell));
+            return ParentSys.ToString(GetCellValue(cell), "");
         }
         /// <summary>
         /// 讀取 Cell 中之資料，依格式：數值型、布林值、日期時間、字串型。
